@@ -1,0 +1,221 @@
+using System;
+using System.Text;
+using System.Threading.Tasks;
+using TelveLix.Models;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Net;
+using Newtonsoft.Json;
+
+using Plugin.Geolocator;
+using Plugin.Geolocator.Abstractions;
+
+namespace TelveLix.Services
+{
+	public class BarsWebService
+	{
+        public BarsWebService()
+        {
+        }
+
+        /// <summary>
+        /// Unknown or blank customer types fall through to the all-bars endpoint; matching ignores
+        /// case, so "tenzing" and "TENZING" both pick the same address.
+        /// </summary>
+        public async Task<SearchResponse> GetBarsAsync(String selectedCustomerType, double Latitude, double Longitude)
+        {
+            var client = new HttpClient();
+            client.BaseAddress = new Uri("https://m.distributor.example");
+            // Coordinates are concatenated with the current culture's number format, so a comma
+            // decimal separator would yield invalid JSON. Only the first page is requested.
+            var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + Latitude + ",\"Longitude\":" + Longitude + "},\"pageCount\":1}", Encoding.UTF8, "application/json");
+
+            var ServiceURL = "https://m.distributor.example/bar/getbarsforlocation";
+            if (!String.IsNullOrWhiteSpace(selectedCustomerType))
+            {
+                switch (selectedCustomerType.ToUpper())
+                {
+                    case "ALL":
+                        ServiceURL = "https://m.distributor.example/bar/getbarsforlocation";
+                        break;
+                    case "BLACKHAWKS":
+                        ServiceURL = "https://m.distributor.example/bar/GetBlackhawkBarsForLocation";
+                        break;
+                    case "TENZING":
+                        ServiceURL = "https://m.distributor.example/bar/GetTenzingBarsForLocation";
+                        break;
+                    case "NEW":
+                        ServiceURL = "https://m.distributor.example/bar/GetNewAccountBarsForLocation";
+                        break;
+                }
+            }
+
+            var response = await client.PostAsync(new System.Uri(ServiceURL), content);
+
+            // The body is parsed whatever the status code; an empty body yields an empty
+            // SearchResponse whose BarDistances is null.
+            var ret = response.Content.ReadAsStringAsync().Result;
+
+            SearchResponse ret2 = new SearchResponse();
+            if (ret != "")
+            {
+                ret2 = JsonConvert.DeserializeObject<SearchResponse>(ret);
+            }
+
+            return ret2;
+        }
+
+		/// <summary>
+		/// Returns null when location is off or cannot be read, an empty array on a non-OK status,
+		/// and null on an empty OK body; callers must handle all three.
+		/// </summary>
+		public async Task<SearchTermResponse[]> GetBarsAsync(String term)
+		{
+			IGeolocator locator = CrossGeolocator.Current;
+			if (!locator.IsGeolocationAvailable || !locator.IsGeolocationEnabled)
+			{
+				return null;
+			}
+
+			// Accuracy is asked for in metres, and the position wait is capped at ten seconds.
+			locator.DesiredAccuracy = 100;
+			Position pos = null;
+
+			try
+			{
+				pos = await locator.GetPositionAsync(new TimeSpan(0, 0, 10));
+			}
+			catch (Exception ex)
+			{
+				GASConnect.Track_App_Exception("ERROR GETTING LOCATION: " + ex.Message, false);
+				// Unlike the brand and customer lookups, a failed fix here ends the search rather
+				// than using a fixed fallback position.
+				return null;
+			}
+
+
+			var client = new HttpClient();
+			client.BaseAddress = new Uri("https://m.distributor.example");
+			// The term is inserted raw, so a quote or backslash in it breaks the JSON body.
+			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"term\":\"" + term + "\"}", Encoding.UTF8, "application/json");
+			var response = await client.PostAsync(new System.Uri("https://m.distributor.example/bar/SearchForBars"), content);
+
+			if (response.StatusCode == HttpStatusCode.OK)
+			{
+				var ret = response.Content.ReadAsStringAsync().Result;
+				SearchTermResponse[] ret2 = null;
+				if (ret != "")
+				{
+					ret2 = JsonConvert.DeserializeObject<SearchTermResponse[]>(ret);
+				}
+
+				return ret2;
+			}
+			else
+			{
+				return new SearchTermResponse[0];
+			}
+		}
+
+        /// <summary>
+        /// Returns null only when location is unavailable; any other failure yields an empty
+        /// SearchResponse.
+        /// </summary>
+        public async Task<SearchResponse> GetBarsByBrandAsync(long brandID)
+        {
+            IGeolocator locator = CrossGeolocator.Current;
+            if (!locator.IsGeolocationAvailable || !locator.IsGeolocationEnabled)
+            {
+                return null;
+            }
+
+            locator.DesiredAccuracy = 100;
+            Position pos = null;
+
+            try
+            {
+                pos = await locator.GetPositionAsync(new TimeSpan(0, 0, 10));
+            }
+            catch (Exception ex)
+            {
+                GASConnect.Track_App_Exception("ERROR GETTING LOCATION: " + ex.Message, false);
+                // When the fix fails, a fixed fallback position is used so the lookup still runs.
+                pos = new Position();
+                pos.Latitude = 41.830631;
+                pos.Longitude = -87.750344;
+            }
+
+
+            var client = new HttpClient();
+            client.BaseAddress = new Uri("https://m.distributor.example");
+            // The brand ID is sent as a bare JSON number, for example "brand":42.
+            var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"pageCount\":1,\"brand\":" + brandID + "}", Encoding.UTF8, "application/json");
+            var response = await client.PostAsync(new System.Uri("https://m.distributor.example/bar/GetBarsByBrand"), content);
+
+            if (response.StatusCode == HttpStatusCode.OK)
+            {
+                var ret = response.Content.ReadAsStringAsync().Result;
+                SearchResponse ret2 = new SearchResponse();
+                if (ret != "")
+                {
+                    ret2 = JsonConvert.DeserializeObject<SearchResponse>(ret);
+                }
+
+                return ret2;
+            }
+            else
+            {
+                return new SearchResponse();
+            }
+        }
+
+		/// <summary>
+		/// Same result shape as the term search: null, empty array, or parsed results.
+		/// </summary>
+		public async Task<BrandAutocomplete[]> GetBrandAutocompleteAsync(string searchTerm)
+		{
+			IGeolocator locator = CrossGeolocator.Current;
+			if (!locator.IsGeolocationAvailable || !locator.IsGeolocationEnabled)
+			{
+				return null;
+			}
+
+			locator.DesiredAccuracy = 100;
+			Position pos = null;
+
+			try
+			{
+				pos = await locator.GetPositionAsync(new TimeSpan(0, 0, 10));
+			}
+			catch (Exception ex)
+			{
+				GASConnect.Track_App_Exception("ERROR GETTING LOCATION: " + ex.Message, false);
+				pos = new Position();
+				pos.Latitude = 41.830631;
+				pos.Longitude = -87.750344;
+			}
+
+			var client = new HttpClient();
+			client.BaseAddress = new Uri("https://m.distributor.example");
+			// The search term is concatenated unescaped into the JSON string.
+			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"term\":\"" + searchTerm + "\"}", Encoding.UTF8, "application/json");
+			var response = await client.PostAsync(new System.Uri("https://m.distributor.example/bar/GetBrandsWithLocation"), content);
+
+			if (response.StatusCode == HttpStatusCode.OK)
+			{
+				var ret = response.Content.ReadAsStringAsync().Result;
+				BrandAutocomplete[] ret2 = null;
+				if (ret != "")
+				{
+					ret2 = JsonConvert.DeserializeObject<BrandAutocomplete[]>(ret);
+				}
+
+				return ret2;
+			}
+			else
+			{
+				return new BrandAutocomplete[0];
+			}
+		}
+	}
+}
