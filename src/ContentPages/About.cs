@@ -143,7 +143,7 @@ namespace TelveLix.ContentPages {
             try {
                 AppWebService aws = new AppWebService();
 
-                App version = await aws.GetCurrentVersion();
+                Models.App version = await aws.GetCurrentVersion();
 
                 // Any difference from the server's version, older or newer, is treated as an
                 // available update.

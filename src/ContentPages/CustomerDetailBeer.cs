@@ -176,7 +176,7 @@ namespace TelveLix.ContentPages
         /// Builds the full customer page. custInfo.Bar and its Products must be non-null, because
         /// they are used without any check.
         /// </summary>
-        public CustomerDetailBeer(CustomerInfo custInfo)
+        public CustomerDetailBeer(Models.CustomerInfo custInfo)
         {
             CustomerID = custInfo.Bar.ID;
 

@@ -165,7 +165,7 @@ namespace TelveLix.ContentPages
         /// This builds the outlet detail page from the given CustomerInfo. custInfo and
         /// custInfo.Bar are dereferenced at once, so neither may be null.
         /// </summary>
-        public CustomerDetailNonAlc(CustomerInfo custInfo)
+        public CustomerDetailNonAlc(Models.CustomerInfo custInfo)
         {
             // CustomerID is taken from the bar's ID when the page is built from a CustomerInfo.
             // The loading form leaves it empty.

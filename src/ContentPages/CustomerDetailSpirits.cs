@@ -151,7 +151,7 @@ namespace TelveLix.ContentPages
 		/// Ok, we came with a customer info object.  Build the view with the customer info set in the form fields.
 		/// </summary>
 		/// <param name="custInfo"></param>
-		public CustomerDetailSpirits(CustomerInfo custInfo)
+		public CustomerDetailSpirits(Models.CustomerInfo custInfo)
         {
 			
             // custInfo and custInfo.Bar must be non-null; the tap handlers below also capture

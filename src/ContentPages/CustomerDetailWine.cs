@@ -113,7 +113,7 @@ namespace TelveLix.ContentPages
         /// This constructor builds the full venue page from custInfo. It reads custInfo.Bar for
         /// every field, so Bar must be set, and Bar.Products must be non-null for the type filter.
         /// </summary>
-        public CustomerDetailWine(CustomerInfo custInfo)
+        public CustomerDetailWine(Models.CustomerInfo custInfo)
         {
             CustomerID = custInfo.Bar.ID;
             StackLayout topBHTICONS = new StackLayout

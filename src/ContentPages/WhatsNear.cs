@@ -364,15 +364,15 @@ namespace TelveLix.ContentPages
                     break;
                 }
             }
-            // The picker holds only two items, so index 1 maps to Blackhawks even though the item
-            // reads "Tenzing Customers". Indexes 2 and 3 are never reached from this picker.
+            // The picker holds only two items, "All Customers" and "Tenzing Customers". Indexes 2
+            // and 3 are never reached from this picker.
             if (pckFilter.SelectedIndex == 0)
             {
                 SelectedCustType = custTypes.All;
             }
             else if (pckFilter.SelectedIndex == 1)
             {
-                SelectedCustType = custTypes.Blackhawks;
+                SelectedCustType = custTypes.Tenzing;
             }
             else if (pckFilter.SelectedIndex == 2)
             {

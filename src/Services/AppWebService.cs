@@ -8,7 +8,7 @@ namespace TelveLix.Services
 {
     public class AppWebService
     {
-        const string AppServiceURL = "https://m.distributor.example";
+        static string AppServiceURL => ServiceSettings.DistributorURL;
 
         public AppWebService()
 		{

@@ -25,27 +25,27 @@ namespace TelveLix.Services
         public async Task<SearchResponse> GetBarsAsync(String selectedCustomerType, double Latitude, double Longitude)
         {
             var client = new HttpClient();
-            client.BaseAddress = new Uri("https://m.distributor.example");
+            client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
             // Coordinates are concatenated with the current culture's number format, so a comma
             // decimal separator would yield invalid JSON. Only the first page is requested.
             var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + Latitude + ",\"Longitude\":" + Longitude + "},\"pageCount\":1}", Encoding.UTF8, "application/json");
 
-            var ServiceURL = "https://m.distributor.example/bar/getbarsforlocation";
+            var ServiceURL = ServiceSettings.DistributorURL + "/bar/getbarsforlocation";
             if (!String.IsNullOrWhiteSpace(selectedCustomerType))
             {
                 switch (selectedCustomerType.ToUpper())
                 {
                     case "ALL":
-                        ServiceURL = "https://m.distributor.example/bar/getbarsforlocation";
+                        ServiceURL = ServiceSettings.DistributorURL + "/bar/getbarsforlocation";
                         break;
                     case "BLACKHAWKS":
-                        ServiceURL = "https://m.distributor.example/bar/GetBlackhawkBarsForLocation";
+                        ServiceURL = ServiceSettings.DistributorURL + "/bar/GetBlackhawkBarsForLocation";
                         break;
                     case "TENZING":
-                        ServiceURL = "https://m.distributor.example/bar/GetTenzingBarsForLocation";
+                        ServiceURL = ServiceSettings.DistributorURL + "/bar/GetTenzingBarsForLocation";
                         break;
                     case "NEW":
-                        ServiceURL = "https://m.distributor.example/bar/GetNewAccountBarsForLocation";
+                        ServiceURL = ServiceSettings.DistributorURL + "/bar/GetNewAccountBarsForLocation";
                         break;
                 }
             }
@@ -95,10 +95,10 @@ namespace TelveLix.Services
 
 
 			var client = new HttpClient();
-			client.BaseAddress = new Uri("https://m.distributor.example");
+			client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
 			// The term is inserted raw, so a quote or backslash in it breaks the JSON body.
 			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"term\":\"" + term + "\"}", Encoding.UTF8, "application/json");
-			var response = await client.PostAsync(new System.Uri("https://m.distributor.example/bar/SearchForBars"), content);
+			var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/bar/SearchForBars"), content);
 
 			if (response.StatusCode == HttpStatusCode.OK)
 			{
@@ -147,10 +147,10 @@ namespace TelveLix.Services
 
 
             var client = new HttpClient();
-            client.BaseAddress = new Uri("https://m.distributor.example");
+            client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
             // The brand ID is sent as a bare JSON number, for example "brand":42.
             var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"pageCount\":1,\"brand\":" + brandID + "}", Encoding.UTF8, "application/json");
-            var response = await client.PostAsync(new System.Uri("https://m.distributor.example/bar/GetBarsByBrand"), content);
+            var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/bar/GetBarsByBrand"), content);
 
             if (response.StatusCode == HttpStatusCode.OK)
             {
@@ -196,10 +196,10 @@ namespace TelveLix.Services
 			}
 
 			var client = new HttpClient();
-			client.BaseAddress = new Uri("https://m.distributor.example");
+			client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
 			// The search term is concatenated unescaped into the JSON string.
 			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"term\":\"" + searchTerm + "\"}", Encoding.UTF8, "application/json");
-			var response = await client.PostAsync(new System.Uri("https://m.distributor.example/bar/GetBrandsWithLocation"), content);
+			var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/bar/GetBrandsWithLocation"), content);
 
 			if (response.StatusCode == HttpStatusCode.OK)
 			{

@@ -54,9 +54,9 @@ namespace TelveLix.Services
 
 
 			var client = new HttpClient();
-			client.BaseAddress = new Uri("https://m.distributor.example");
+			client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
 			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"ID\":\"" + CustomerID + "\"}", Encoding.UTF8, "application/json");
-			var response = await client.PostAsync(new System.Uri("https://m.distributor.example/bar/getbar"), content);
+			var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/bar/getbar"), content);
 
 			var ret = response.Content.ReadAsStringAsync().Result;
 

@@ -21,11 +21,11 @@ namespace TelveLix.Services
 		public async Task<Boolean> Submit(String feedback)
 		{
 			var client = new HttpClient();
-			client.BaseAddress = new Uri("https://m.distributor.example");
+			client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
 			// JsonConvert.ToString quotes and escapes the text, so quotes and newlines in feedback
 			// stay valid JSON.
 			var content = new StringContent("{ \"feedback\":" + JsonConvert.ToString(feedback) + "}", Encoding.UTF8, "application/json");
-			var response = await client.PostAsync(new System.Uri("https://m.distributor.example/Feedback/Submit"), content);
+			var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/Feedback/Submit"), content);
 
 			if (response.StatusCode == HttpStatusCode.OK)
 			{

@@ -20,7 +20,7 @@ namespace TelveLix.Services
             DependencyService.Get<IGAService>().Track_App_Event(GAEventCategory.ToString(), EventToTrack);
         }
 
-		public static void Track_App_Exception(String ExceptionMessageToTrack, Boolean isFatalException)
+		public static void Track_App_Exception(String ExceptionMessageToTrack, Boolean isFatalException = false)
 		{
 			DependencyService.Get<IGAService>().Track_App_Exception(ExceptionMessageToTrack, isFatalException);
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Threading.Tasks;
 using TelveLix.Models;
 using System.Net.Http;
@@ -8,17 +9,28 @@ namespace TelveLix.Services
 {
     public class LoginService
     {
-		private const String TMTServiceURL = "https://apps-shared.distributor.example/tmt";
+		private static String TMTServiceURL => ServiceSettings.TMTServiceURL;
 
         public LoginService()
         {
         }
 
         /// <summary>
-        /// Always reports an invalid login with an empty message, never calling the service.
+        /// Posts the credentials to the TMT service and returns its answer; an empty body reports an
+        /// invalid login with an empty message.
         /// </summary>
         public async Task<LoginResponse> LoginUser(String username, String password)
         {
+			var client = new HttpClient();
+			var content = new StringContent("{ \"username\":" + JsonConvert.ToString(username) + ",\"password\":" + JsonConvert.ToString(password) + "}", Encoding.UTF8, "application/json");
+			var response = await client.PostAsync(new System.Uri(TMTServiceURL), content);
+
+			var ret = await response.Content.ReadAsStringAsync();
+			if (ret != "")
+			{
+				return JsonConvert.DeserializeObject<LoginResponse>(ret);
+			}
+
 			return new LoginResponse() { IsValid = false, Message = "" };
         }
     }

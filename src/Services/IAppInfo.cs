@@ -1,0 +1,10 @@
+namespace TelveLix.Services
+{
+    /// <summary>
+    /// The platform's view of the installed app, resolved through DependencyService.
+    /// </summary>
+    public interface IAppInfo
+    {
+        string GetAppVersion();
+    }
+}
