@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
+using TelveLix.ContentPages;
 using TelveLix.Phone;
 using TelveLix.Server;
 using Xamarin.Forms;
@@ -19,7 +20,7 @@ namespace TelveLix.Tests
     /// The app booted once through the start, with the server stand-in on a free loopback port and
     /// the settings pointing at it. Forms state is static, so every test shares this phone.
     /// </summary>
-    public static class Phone
+    static class Phone
     {
         public const string Cicero = "41.830631,-87.750344";
 
@@ -47,6 +48,25 @@ namespace TelveLix.Tests
         /// </summary>
         public static string Output => output.ToString();
 
+        static MainTabPage home;
+
+        /// <summary>
+        /// The home tabs, shown as the main page. One instance serves every test, since WhatsNear's
+        /// list and its handlers are static; it is built on iOS, whose layout holds the map.
+        /// </summary>
+        public static MainTabPage Home()
+        {
+            if (home == null)
+            {
+                Environment.SetEnvironmentVariable("TELVELIX_PLATFORM", "iOS");
+                home = new MainTabPage();
+                Environment.SetEnvironmentVariable("TELVELIX_PLATFORM", "Android");
+            }
+            StartedApp.MainPage = new ContentPage();
+            StartedApp.MainPage = home;
+            return home;
+        }
+
         public static Page Top => StartedApp.MainPage.Navigation.ModalStack.LastOrDefault() ?? StartedApp.MainPage;
 
         /// <summary>
@@ -57,6 +77,9 @@ namespace TelveLix.Tests
             Environment.SetEnvironmentVariable("TELVELIX_GPS", Cicero);
             Environment.SetEnvironmentVariable("TELVELIX_PLATFORM", platform);
             PhonePlatform.AlertAnswer = true;
+            GlobalResources.Credentials.DeleteCredentials();
+            TelveLix.App._user.IsUserLoggedIn = false;
+            StartedApp.MainPage = new ContentPage();
             while (StartedApp.MainPage.Navigation.ModalStack.Count > 0)
                 await StartedApp.MainPage.Navigation.PopModalAsync();
             PhonePlatform.OpenedUris.Clear();

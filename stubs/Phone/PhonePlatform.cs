@@ -56,14 +56,25 @@ namespace TelveLix.Phone
             };
             app.ModalPushed += (s, e) => Appear(e.Modal);
             app.ModalPopped += (s, e) => Appear(app.MainPage.Navigation.ModalStack.LastOrDefault() ?? app.MainPage);
+            app.DescendantAdded += (s, e) => Render(e.Element);
             Appear(app.MainPage);
         }
 
         static void Appear(Page page)
         {
-            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                .SetValue(page, true);
+            Render(page);
             page.SendAppearing();
+        }
+
+        /// <summary>
+        /// A page that the phone renders is ready for its alerts.
+        /// </summary>
+        static void Render(Element element)
+        {
+            if (element is Page page)
+                typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(page, true);
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                Render(child);
         }
 
         public string RuntimePlatform => Environment.GetEnvironmentVariable("TELVELIX_PLATFORM") == Device.iOS ? Device.iOS : Device.Android;

@@ -1,0 +1,221 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using TelveLix.ContentPages;
+using TelveLix.Models;
+using CustomerInfo = TelveLix.ContentPages.CustomerInfo;
+using TelveLix.Phone;
+using TelveLix.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+using Xunit;
+using static TelveLix.Tests.Phone;
+
+namespace TelveLix.Tests
+{
+    public class WhatsNearTests
+    {
+        static WhatsNear Page() => (WhatsNear)Home().Children[0];
+        static ListView List() => Field<ListView>(Page(), "lstCustomers");
+        static string[] Names() => Items<BarDistance>(List()).Select(b => b.Bar.Name).ToArray();
+
+        [Fact]
+        public async Task AppearingLoadsTheCustomersNearTheGpsNearestFirstAndPinsThemOnTheMap()
+        {
+            await Reset();
+            var page = Page();
+            await Until(() => Names().FirstOrDefault() == "Cicero Corner Pub");
+            var bars = Items<BarDistance>(List());
+            Assert.Equal(bars.OrderBy(b => b.Distance), bars);
+            Assert.False(Field<Label>(page, "lblNoCustomers").IsVisible);
+
+            var map = Field<Map>(page, "map");
+            Assert.Equal(bars.Select(b => b.Bar.Name), map.Pins.Select(p => p.Label));
+            Assert.InRange(map.VisibleRegion.Radius.Meters, bars.Last().Distance * 1609.344 * 0.99, bars.Last().Distance * 1609.344 * 1.01);
+
+            map.Pins[2].SendClicked();
+            Assert.Equal(bars[2].Bar.ID, Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
+            await Reset();
+            Select(List(), bars[1]);
+            Assert.Equal(bars[1].Bar.ID, Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
+        }
+
+        [Fact]
+        public async Task PullToRefreshReloadsAroundTheGpsAndShowsWhenNoneAreNear()
+        {
+            await Reset();
+            var page = Page();
+            Environment.SetEnvironmentVariable("TELVELIX_GPS", "41.878114,-87.629798");
+            List().SendRefreshing();
+            await Until(() => Names().FirstOrDefault() == "Loop Rooftop");
+
+            Environment.SetEnvironmentVariable("TELVELIX_GPS", "41.6,-88.5");
+            List().SendRefreshing();
+            await Until(() => Names().Length == 0);
+            Assert.True(Field<Label>(page, "lblNoCustomers").IsVisible);
+            Assert.Empty(Field<Map>(page, "map").Pins);
+
+            Environment.SetEnvironmentVariable("TELVELIX_GPS", Cicero);
+            List().SendRefreshing();
+            await Until(() => Names().FirstOrDefault() == "Cicero Corner Pub");
+            Assert.False(Field<Label>(page, "lblNoCustomers").IsVisible);
+        }
+
+        [Fact]
+        public async Task ATypedLocationIsGeocodedUntilUseCurrentLocationIsTapped()
+        {
+            await Reset();
+            var page = Page();
+            var filters = Field<StackLayout>(page, "filterLayout");
+            Tap(Find<Image>(page, i => (i.Source as FileImageSource)?.File == "filter.png"));
+            Assert.True(filters.IsVisible);
+
+            var location = Field<Entry>(page, "tbLocation");
+            location.Text = "chicago";
+            location.SendCompleted();
+            await Until(() => Names().FirstOrDefault() == "Loop Rooftop");
+            Assert.False(filters.IsVisible);
+            var useCurrent = Field<Label>(page, "lblUseCurrent");
+            Assert.True(useCurrent.IsVisible);
+
+            Tap(useCurrent);
+            await Until(() => Names().FirstOrDefault() == "Cicero Corner Pub");
+            Assert.False(useCurrent.IsVisible);
+            Assert.Equal("", location.Text);
+        }
+
+        [Fact]
+        public async Task TheTenzingFilterListsOnlyTenzingCustomers()
+        {
+            await Reset();
+            var page = Page();
+            await Until(() => Names().Length > 0);
+            var all = Names();
+            var picker = Field<Picker>(page, "pckFilter");
+            Assert.Equal("Tenzing Customers", picker.Items[1]);
+            picker.SelectedIndex = 1;
+            Button(page, "Apply Filters").SendClicked();
+            await Until(() => Names().Length < all.Length);
+            Assert.Equal(new[] { "Cermak Tap House", "Stickney Station", "Berwyn Brewhouse", "Pilsen Social" }, Names());
+
+            picker.SelectedIndex = 0;
+            Button(page, "Apply Filters").SendClicked();
+            await Until(() => Names().Length == all.Length);
+        }
+
+        [Fact]
+        public async Task OnIosTheMapAndTheListTakeTurns()
+        {
+            await Reset();
+            var page = Page();
+            var map = Field<Map>(page, "map");
+            var toggle = Field<Image>(page, "btnSwitchMapList");
+            Tap(toggle);
+            Assert.True(map.IsVisible);
+            Assert.False(List().IsVisible);
+            Tap(toggle);
+            Assert.False(map.IsVisible);
+            Assert.True(List().IsVisible);
+        }
+
+        [Fact]
+        public async Task LocationOffShowsEnableLocationWhenTheCurrentLocationIsAskedFor()
+        {
+            await Reset();
+            var page = Page();
+            Environment.SetEnvironmentVariable("TELVELIX_GPS", null);
+            var location = Field<Entry>(page, "tbLocation");
+            location.Text = "Oak Park";
+            location.SendCompleted();
+            await Until(() => Names().FirstOrDefault() == "Oak Park Wine & Cheese");
+
+            Tap(Field<Label>(page, "lblUseCurrent"));
+            await Pushed<EnableLocation>();
+            await Until(() => Field<Label>(page, "lblNoCustomers").IsVisible);
+        }
+
+        [Fact]
+        public async Task AnUpdateIsOfferedOnceAndOpensTheInstallAddress()
+        {
+            await Reset();
+            var installed = DependencyService.Get<IAppInfo>();
+            DependencyService.RegisterSingleton<IAppInfo>(new OlderApp());
+            try
+            {
+                var page = new WhatsNear();
+                await StartedApp.MainPage.Navigation.PushModalAsync(page);
+                await Until(() => PhonePlatform.OpenedUris.Count == 1);
+                Assert.Equal("There is an update to the app. Would you like to download it?", PhonePlatform.Alerts.Single().Message);
+                Assert.Equal("https://install.distributor.example/android", PhonePlatform.OpenedUris.Single().ToString());
+
+                page.SendAppearing();
+                await Task.Delay(500);
+                Assert.Single(PhonePlatform.Alerts);
+            }
+            finally
+            {
+                DependencyService.RegisterSingleton(installed);
+            }
+        }
+
+        class OlderApp : IAppInfo
+        {
+            public string GetAppVersion() => "0.9.0";
+        }
+    }
+
+    public class CustomerSearchTests
+    {
+        static CustomerSearch Page() => (CustomerSearch)Home().Children[1];
+        static ListView List() => Field<ListView>(Page(), "lstCustomers");
+
+        [Fact]
+        public async Task ANameListsTheMatchingCustomersAndARowOpensOne()
+        {
+            await Reset();
+            var page = Page();
+            Field<Entry>(page, "tbCustomer").Text = " cicero ";
+            Button(page, "Search").SendClicked();
+            await Until(() => Items<SearchTermResponse>(List()).Count == 1);
+            var found = Items<SearchTermResponse>(List()).Single();
+            Assert.Equal("Cicero Corner Pub", found.Name);
+
+            Select(List(), found);
+            Assert.Equal("2", Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
+        }
+
+        [Fact]
+        public async Task NoMatchShowsNotFoundAndLocationOffShowsEnableLocation()
+        {
+            await Reset();
+            var page = Page();
+            var entry = Field<Entry>(page, "tbCustomer");
+            entry.Text = "Nowhere Saloon";
+            entry.SendCompleted();
+            await Until(() => Field<Label>(page, "lblNoCustomer").IsVisible);
+            Assert.Empty(Items<SearchTermResponse>(List()));
+
+            Environment.SetEnvironmentVariable("TELVELIX_GPS", null);
+            entry.SendCompleted();
+            await Pushed<EnableLocation>();
+        }
+    }
+
+    public class EnableLocationTests
+    {
+        [Fact]
+        public async Task ItClosesWhenLocationIsOnAndOnItsButton()
+        {
+            await Reset();
+            await StartedApp.MainPage.Navigation.PushModalAsync(new EnableLocation());
+            await Until(() => !(Top is EnableLocation));
+
+            Environment.SetEnvironmentVariable("TELVELIX_GPS", null);
+            var page = new EnableLocation();
+            await StartedApp.MainPage.Navigation.PushModalAsync(page);
+            Assert.Same(page, Top);
+            Button(page, "I have enabled my location").SendClicked();
+            await Until(() => !(Top is EnableLocation));
+        }
+    }
+}
