@@ -15,8 +15,7 @@ namespace TelveLix.Tests
     {
         static async Task<CustomerInfo> Open(string id, string name)
         {
-            var page = new CustomerInfo(id);
-            await StartedApp.MainPage.Navigation.PushModalAsync(page);
+            var page = await Push(new CustomerInfo(id));
             await Until(() => page.Children.Count == 4 && page.Children.All(tab => All(tab).OfType<Label>().Any(l => l.Text == name)));
             return page;
         }
@@ -134,7 +133,7 @@ namespace TelveLix.Tests
         {
             await Reset();
             Environment.SetEnvironmentVariable("TELVELIX_GPS", null);
-            await StartedApp.MainPage.Navigation.PushModalAsync(new CustomerInfo("1"));
+            await Push(new CustomerInfo("1"));
             await Pushed<EnableLocation>();
         }
     }

@@ -15,15 +15,21 @@ namespace TelveLix.Tests
 {
     public class WhatsNearTests
     {
-        static WhatsNear Page() => (WhatsNear)Home().Children[0];
-        static ListView List() => Field<ListView>(Page(), "lstCustomers");
+        static async Task<WhatsNear> Page()
+        {
+            var page = (WhatsNear)Home().Children[0];
+            await Until(() => !List().IsRefreshing);
+            return page;
+        }
+
+        static ListView List() => Field<ListView>(Home().Children[0], "lstCustomers");
         static string[] Names() => Items<BarDistance>(List()).Select(b => b.Bar.Name).ToArray();
 
         [Fact]
         public async Task AppearingLoadsTheCustomersNearTheGpsNearestFirstAndPinsThemOnTheMap()
         {
             await Reset();
-            var page = Page();
+            var page = await Page();
             await Until(() => Names().FirstOrDefault() == "Cicero Corner Pub");
             var bars = Items<BarDistance>(List());
             Assert.Equal(bars.OrderBy(b => b.Distance), bars);
@@ -44,7 +50,7 @@ namespace TelveLix.Tests
         public async Task PullToRefreshReloadsAroundTheGpsAndShowsWhenNoneAreNear()
         {
             await Reset();
-            var page = Page();
+            var page = await Page();
             Environment.SetEnvironmentVariable("TELVELIX_GPS", "41.878114,-87.629798");
             List().SendRefreshing();
             await Until(() => Names().FirstOrDefault() == "Loop Rooftop");
@@ -65,7 +71,7 @@ namespace TelveLix.Tests
         public async Task ATypedLocationIsGeocodedUntilUseCurrentLocationIsTapped()
         {
             await Reset();
-            var page = Page();
+            var page = await Page();
             var filters = Field<StackLayout>(page, "filterLayout");
             Tap(Find<Image>(page, i => (i.Source as FileImageSource)?.File == "filter.png"));
             Assert.True(filters.IsVisible);
@@ -88,7 +94,7 @@ namespace TelveLix.Tests
         public async Task TheTenzingFilterListsOnlyTenzingCustomers()
         {
             await Reset();
-            var page = Page();
+            var page = await Page();
             await Until(() => Names().Length > 0);
             var all = Names();
             var picker = Field<Picker>(page, "pckFilter");
@@ -107,7 +113,7 @@ namespace TelveLix.Tests
         public async Task OnIosTheMapAndTheListTakeTurns()
         {
             await Reset();
-            var page = Page();
+            var page = await Page();
             var map = Field<Map>(page, "map");
             var toggle = Field<Image>(page, "btnSwitchMapList");
             Tap(toggle);
@@ -122,7 +128,7 @@ namespace TelveLix.Tests
         public async Task LocationOffShowsEnableLocationWhenTheCurrentLocationIsAskedFor()
         {
             await Reset();
-            var page = Page();
+            var page = await Page();
             Environment.SetEnvironmentVariable("TELVELIX_GPS", null);
             var location = Field<Entry>(page, "tbLocation");
             location.Text = "Oak Park";
@@ -138,29 +144,16 @@ namespace TelveLix.Tests
         public async Task AnUpdateIsOfferedOnceAndOpensTheInstallAddress()
         {
             await Reset();
-            var installed = DependencyService.Get<IAppInfo>();
             DependencyService.RegisterSingleton<IAppInfo>(new OlderApp());
-            try
-            {
-                var page = new WhatsNear();
-                await StartedApp.MainPage.Navigation.PushModalAsync(page);
-                await Until(() => PhonePlatform.OpenedUris.Count == 1);
-                Assert.Equal("There is an update to the app. Would you like to download it?", PhonePlatform.Alerts.Single().Message);
-                Assert.Equal("https://install.distributor.example/android", PhonePlatform.OpenedUris.Single().ToString());
+            var page = await Push(new WhatsNear());
+            await Until(() => PhonePlatform.OpenedUris.Count == 1);
+            Assert.Equal("There is an update to the app. Would you like to download it?", PhonePlatform.Alerts.Single().Message);
+            Assert.Equal("https://install.distributor.example/android", PhonePlatform.OpenedUris.Single().ToString());
 
-                page.SendAppearing();
-                await Task.Delay(500);
-                Assert.Single(PhonePlatform.Alerts);
-            }
-            finally
-            {
-                DependencyService.RegisterSingleton(installed);
-            }
-        }
-
-        class OlderApp : IAppInfo
-        {
-            public string GetAppVersion() => "0.9.0";
+            await Push(new EnableLocation());
+            await Until(() => Top == page);
+            await Task.Delay(200);
+            Assert.Single(PhonePlatform.Alerts);
         }
     }
 
@@ -207,12 +200,11 @@ namespace TelveLix.Tests
         public async Task ItClosesWhenLocationIsOnAndOnItsButton()
         {
             await Reset();
-            await StartedApp.MainPage.Navigation.PushModalAsync(new EnableLocation());
+            await Push(new EnableLocation());
             await Until(() => !(Top is EnableLocation));
 
             Environment.SetEnvironmentVariable("TELVELIX_GPS", null);
-            var page = new EnableLocation();
-            await StartedApp.MainPage.Navigation.PushModalAsync(page);
+            var page = await Push(new EnableLocation());
             Assert.Same(page, Top);
             Button(page, "I have enabled my location").SendClicked();
             await Until(() => !(Top is EnableLocation));

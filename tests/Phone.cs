@@ -25,7 +25,7 @@ namespace TelveLix.Tests
         public const string Cicero = "41.830631,-87.750344";
 
         public static readonly string Server;
-        public static readonly App StartedApp;
+        public static App StartedApp { get; private set; }
         static readonly StringWriter output = new StringWriter();
 
         static Phone()
@@ -70,18 +70,20 @@ namespace TelveLix.Tests
         public static Page Top => StartedApp.MainPage.Navigation.ModalStack.LastOrDefault() ?? StartedApp.MainPage;
 
         /// <summary>
-        /// Back to a phone with location on, Android, alerts accepted and no page over the main page.
+        /// Back to a phone with location on, Android, alerts accepted, no one signed in, and the app
+        /// started anew, so that no page of an earlier test is left to appear again.
         /// </summary>
         public static async Task Reset(string platform = "Android")
         {
+            Environment.SetEnvironmentVariable("TELVELIX_DISTRIBUTOR_URL", Server);
             Environment.SetEnvironmentVariable("TELVELIX_GPS", Cicero);
             Environment.SetEnvironmentVariable("TELVELIX_PLATFORM", platform);
             PhonePlatform.AlertAnswer = true;
             GlobalResources.Credentials.DeleteCredentials();
             TelveLix.App._user.IsUserLoggedIn = false;
             StartedApp.MainPage = new ContentPage();
-            while (StartedApp.MainPage.Navigation.ModalStack.Count > 0)
-                await StartedApp.MainPage.Navigation.PopModalAsync();
+            await Task.Delay(100);
+            StartedApp = Host.Program.Start();
             PhonePlatform.OpenedUris.Clear();
             PhonePlatform.Alerts.Clear();
         }
@@ -91,6 +93,12 @@ namespace TelveLix.Tests
             for (var waited = 0; !condition() && waited < seconds * 1000; waited += 20)
                 await Task.Delay(20);
             Assert.True(condition());
+        }
+
+        public static async Task<T> Push<T>(T page) where T : Page
+        {
+            await StartedApp.MainPage.Navigation.PushModalAsync(page);
+            return page;
         }
 
         public static async Task<T> Pushed<T>() where T : Page

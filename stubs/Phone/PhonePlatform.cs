@@ -45,10 +45,18 @@ namespace TelveLix.Phone
 
         /// <summary>
         /// Hands the app to the phone: its MainPage shows now and whenever it is replaced, and modal
-        /// pages show as they are pushed and popped.
+        /// pages show as they are pushed and popped. The page that they cover disappears.
         /// </summary>
         public static void Show(Application app)
         {
+            Page shown = null;
+            void Appear(Page page)
+            {
+                shown?.SendDisappearing();
+                shown = page;
+                Render(page);
+                page.SendAppearing();
+            }
             app.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage))
@@ -58,12 +66,6 @@ namespace TelveLix.Phone
             app.ModalPopped += (s, e) => Appear(app.MainPage.Navigation.ModalStack.LastOrDefault() ?? app.MainPage);
             app.DescendantAdded += (s, e) => Render(e.Element);
             Appear(app.MainPage);
-        }
-
-        static void Appear(Page page)
-        {
-            Render(page);
-            page.SendAppearing();
         }
 
         /// <summary>
