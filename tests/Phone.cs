@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using TelveLix.ContentPages;
 using TelveLix.Phone;
@@ -73,19 +74,23 @@ namespace TelveLix.Tests
         /// Back to a phone with location on, Android, alerts accepted, no one signed in, and the app
         /// started anew, so that no page of an earlier test is left to appear again.
         /// </summary>
-        public static async Task Reset(string platform = "Android")
+        public static Task Reset(string platform = "Android")
         {
-            Environment.SetEnvironmentVariable("TELVELIX_DISTRIBUTOR_URL", Server);
-            Environment.SetEnvironmentVariable("TELVELIX_GPS", Cicero);
-            Environment.SetEnvironmentVariable("TELVELIX_PLATFORM", platform);
-            PhonePlatform.AlertAnswer = true;
-            GlobalResources.Credentials.DeleteCredentials();
-            TelveLix.App._user.IsUserLoggedIn = false;
-            StartedApp.MainPage = new ContentPage();
-            await Task.Delay(100);
-            StartedApp = Host.Program.Start();
-            PhonePlatform.OpenedUris.Clear();
-            PhonePlatform.Alerts.Clear();
+            SynchronizationContext.SetSynchronizationContext(PhonePlatform.MainThread);
+            PhonePlatform.MainThread.Send(_ =>
+            {
+                Environment.SetEnvironmentVariable("TELVELIX_DISTRIBUTOR_URL", Server);
+                Environment.SetEnvironmentVariable("TELVELIX_GPS", Cicero);
+                Environment.SetEnvironmentVariable("TELVELIX_PLATFORM", platform);
+                PhonePlatform.AlertAnswer = true;
+                GlobalResources.Credentials.DeleteCredentials();
+                TelveLix.App._user.IsUserLoggedIn = false;
+                StartedApp.MainPage = new ContentPage();
+                StartedApp = Host.Program.Start();
+                PhonePlatform.OpenedUris.Clear();
+                PhonePlatform.Alerts.Clear();
+            }, null);
+            return Task.Delay(100);
         }
 
         public static async Task Until(Func<bool> condition, int seconds = 10)

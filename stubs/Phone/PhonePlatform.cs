@@ -25,6 +25,11 @@ namespace TelveLix.Phone
 
         public static bool AlertAnswer { get; set; } = Environment.GetEnvironmentVariable("TELVELIX_ALERT_ANSWER") != "cancel";
 
+        /// <summary>
+        /// The phone's main thread: what is posted to it runs one piece at a time, as on a phone.
+        /// </summary>
+        public static SynchronizationContext MainThread { get; } = new MainThreadContext();
+
         static bool initialised;
 
         public static void Init()
@@ -32,6 +37,7 @@ namespace TelveLix.Phone
             if (initialised)
                 return;
             initialised = true;
+            SynchronizationContext.SetSynchronizationContext(MainThread);
             Device.PlatformServices = new PhonePlatform();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, PhonePlatform>();
@@ -91,7 +97,7 @@ namespace TelveLix.Phone
 
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
 
-        public void BeginInvokeOnMainThread(Action action) => action();
+        public void BeginInvokeOnMainThread(Action action) => MainThread.Post(_ => action(), null);
 
         public Ticker CreateTicker() => new PhoneTicker();
 
@@ -124,6 +130,25 @@ namespace TelveLix.Phone
             new SizeRequest(new Size(0, 0));
 
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+
+        class MainThreadContext : SynchronizationContext
+        {
+            readonly object gate = new object();
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                ThreadPool.QueueUserWorkItem(_ => Send(callback, state));
+            }
+
+            public override void Send(SendOrPostCallback callback, object state)
+            {
+                lock (gate)
+                {
+                    SetSynchronizationContext(this);
+                    callback(state);
+                }
+            }
+        }
 
         class PhoneTicker : Ticker
         {
