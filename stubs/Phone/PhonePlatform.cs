@@ -41,7 +41,7 @@ namespace TelveLix.Phone
             Device.PlatformServices = new PhonePlatform();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, PhonePlatform>();
-            MessagingCenter.Subscribe<Page, AlertArguments>(OpenedUris, Page.AlertSignalName, (page, alert) =>
+            MessagingCenter.Subscribe<Page, AlertArguments>(typeof(PhonePlatform), Page.AlertSignalName, (page, alert) =>
             {
                 Console.WriteLine("[alert] " + alert.Title + ": " + alert.Message);
                 Alerts.Add(alert);
