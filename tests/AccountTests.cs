@@ -99,9 +99,9 @@ namespace TelveLix.Tests
 
     public class BrandSearchTests
     {
-        static ListView Brands() => Field<ListView>(new BrandSearch(), "lstBrands");
-        static ListView Customers() => Field<ListView>(new BrandSearch(), "lstCustomers");
-        static string[] BrandNames() => Items<BrandAutocomplete>(Brands()).Select(b => b.Name).ToArray();
+        static ListView Brands(BrandSearch page) => Field<ListView>(page, "lstBrands");
+        static ListView Customers(BrandSearch page) => Field<ListView>(page, "lstCustomers");
+        static string[] BrandNames(BrandSearch page) => Items<BrandAutocomplete>(Brands(page)).Select(b => b.Name).ToArray();
 
         static async Task<BrandSearch> Search(string brand)
         {
@@ -137,8 +137,8 @@ namespace TelveLix.Tests
         {
             await Reset();
             var search = await Search("CANAL");
-            await Until(() => BrandNames().Length == 3);
-            Assert.True(Brands().IsVisible);
+            await Until(() => BrandNames(search).Length == 3);
+            Assert.True(Brands(search).IsVisible);
 
             await Search("Moonshine");
             await Until(() => Field<Label>(search, "lblNoBrands").IsVisible);
@@ -149,21 +149,21 @@ namespace TelveLix.Tests
         {
             await Reset();
             var search = await Search("bourbon");
-            await Until(() => BrandNames().SequenceEqual(new[] { "Old Canal Bourbon" }));
-            Select(Brands(), Items<BrandAutocomplete>(Brands())[0]);
-            await Until(() => Items<BarDistance>(Customers()).Count == 3);
-            Assert.Equal(new[] { "Cicero Corner Pub", "Cermak Tap House", "Lyons Lodge" }, Items<BarDistance>(Customers()).Select(b => b.Bar.Name));
-            Assert.False(Brands().IsVisible);
+            await Until(() => BrandNames(search).SequenceEqual(new[] { "Old Canal Bourbon" }));
+            Brands(search).SelectedItem = Items<BrandAutocomplete>(Brands(search))[0];
+            await Until(() => Items<BarDistance>(Customers(search)).Count == 3);
+            Assert.Equal(new[] { "Cicero Corner Pub", "Cermak Tap House", "Lyons Lodge" }, Items<BarDistance>(Customers(search)).Select(b => b.Bar.Name));
+            Assert.False(Brands(search).IsVisible);
             Assert.Equal("Old Canal Bourbon", Field<Entry>(search, "tbBrand").Text);
 
-            Select(Customers(), Items<BarDistance>(Customers())[2]);
+            Customers(search).SelectedItem = Items<BarDistance>(Customers(search))[2];
             Assert.Equal("8", Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
 
             await Reset();
             Environment.SetEnvironmentVariable("TELVELIX_GPS", "41.6,-88.5");
             search = await Search("prairie pale");
-            await Until(() => BrandNames().SequenceEqual(new[] { "Prairie Pale Ale" }));
-            Select(Brands(), Items<BrandAutocomplete>(Brands())[0]);
+            await Until(() => BrandNames(search).SequenceEqual(new[] { "Prairie Pale Ale" }));
+            Brands(search).SelectedItem = Items<BrandAutocomplete>(Brands(search))[0];
             await Until(() => Field<Label>(search, "lblNoCustomer").IsVisible);
         }
     }

@@ -42,7 +42,7 @@ namespace TelveLix.Tests
             map.Pins[2].SendClicked();
             Assert.Equal(bars[2].Bar.ID, Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
             await Reset();
-            Select(List(), bars[1]);
+            List().SelectedItem = bars[1];
             Assert.Equal(bars[1].Bar.ID, Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
         }
 
@@ -173,7 +173,7 @@ namespace TelveLix.Tests
             var found = Items<SearchTermResponse>(List()).Single();
             Assert.Equal("Cicero Corner Pub", found.Name);
 
-            Select(List(), found);
+            List().SelectedItem = found;
             Assert.Equal("2", Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
         }
 

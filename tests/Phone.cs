@@ -18,8 +18,8 @@ using Xunit;
 namespace TelveLix.Tests
 {
     /// <summary>
-    /// The app booted once through the start, with the server stand-in on a free loopback port and
-    /// the settings pointing at it. Forms state is static, so every test shares this phone.
+    /// The phone that every test shares, since Forms state is static: the server stand-in on a free
+    /// loopback port, the settings pointing at it, and the app booted through the start.
     /// </summary>
     static class Phone
     {
@@ -137,10 +137,6 @@ namespace TelveLix.Tests
             ((TapGestureRecognizer)view.GestureRecognizers[0]).Command.Execute(null);
         }
 
-        public static void Select(ListView list, object item)
-        {
-            list.SelectedItem = item;
-        }
 
         public static List<T> Items<T>(ListView list) => list.ItemsSource?.Cast<T>().ToList() ?? new List<T>();
     }
