@@ -11,9 +11,9 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Forms.Maps
 {
-    public enum MapType { Street, Satellite, Hybrid }
+    public enum MapType { Street }
 
-    public enum PinType { Generic, Place, SavedPin, SearchResult }
+    public enum PinType { Place }
 
     public struct Position
     {
