@@ -18,20 +18,20 @@ namespace TelveLix.Tests
         static async Task<WhatsNear> Page()
         {
             var page = (WhatsNear)Home().Children[0];
-            await Until(() => !List().IsRefreshing);
+            await Until(() => !List(page).IsRefreshing);
             return page;
         }
 
-        static ListView List() => Field<ListView>(Home().Children[0], "lstCustomers");
-        static string[] Names() => Items<BarDistance>(List()).Select(b => b.Bar.Name).ToArray();
+        static ListView List(WhatsNear page) => Field<ListView>(page, "lstCustomers");
+        static string[] Names(WhatsNear page) => Items<BarDistance>(List(page)).Select(b => b.Bar.Name).ToArray();
 
         [Fact]
         public async Task AppearingLoadsTheCustomersNearTheGpsNearestFirstAndPinsThemOnTheMap()
         {
             await Reset();
             var page = await Page();
-            await Until(() => Names().FirstOrDefault() == "Cicero Corner Pub");
-            var bars = Items<BarDistance>(List());
+            await Until(() => Names(page).FirstOrDefault() == "Cicero Corner Pub");
+            var bars = Items<BarDistance>(List(page));
             Assert.Equal(bars.OrderBy(b => b.Distance), bars);
             Assert.False(Field<Label>(page, "lblNoCustomers").IsVisible);
 
@@ -42,7 +42,8 @@ namespace TelveLix.Tests
             map.Pins[2].SendClicked();
             Assert.Equal(bars[2].Bar.ID, Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
             await Reset();
-            List().SelectedItem = bars[1];
+            page = await Page();
+            List(page).SelectedItem = bars[1];
             Assert.Equal(bars[1].Bar.ID, Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
         }
 
@@ -52,18 +53,18 @@ namespace TelveLix.Tests
             await Reset();
             var page = await Page();
             Environment.SetEnvironmentVariable("TELVELIX_GPS", "41.878114,-87.629798");
-            List().SendRefreshing();
-            await Until(() => Names().FirstOrDefault() == "Loop Rooftop");
+            List(page).SendRefreshing();
+            await Until(() => Names(page).FirstOrDefault() == "Loop Rooftop");
 
             Environment.SetEnvironmentVariable("TELVELIX_GPS", "41.6,-88.5");
-            List().SendRefreshing();
-            await Until(() => Names().Length == 0);
+            List(page).SendRefreshing();
+            await Until(() => Names(page).Length == 0);
             Assert.True(Field<Label>(page, "lblNoCustomers").IsVisible);
             Assert.Empty(Field<Map>(page, "map").Pins);
 
             Environment.SetEnvironmentVariable("TELVELIX_GPS", Cicero);
-            List().SendRefreshing();
-            await Until(() => Names().FirstOrDefault() == "Cicero Corner Pub");
+            List(page).SendRefreshing();
+            await Until(() => Names(page).FirstOrDefault() == "Cicero Corner Pub");
             Assert.False(Field<Label>(page, "lblNoCustomers").IsVisible);
         }
 
@@ -79,13 +80,13 @@ namespace TelveLix.Tests
             var location = Field<Entry>(page, "tbLocation");
             location.Text = "chicago";
             location.SendCompleted();
-            await Until(() => Names().FirstOrDefault() == "Loop Rooftop");
+            await Until(() => Names(page).FirstOrDefault() == "Loop Rooftop");
             Assert.False(filters.IsVisible);
             var useCurrent = Field<Label>(page, "lblUseCurrent");
             Assert.True(useCurrent.IsVisible);
 
             Tap(useCurrent);
-            await Until(() => Names().FirstOrDefault() == "Cicero Corner Pub");
+            await Until(() => Names(page).FirstOrDefault() == "Cicero Corner Pub");
             Assert.False(useCurrent.IsVisible);
             Assert.Equal("", location.Text);
         }
@@ -95,18 +96,18 @@ namespace TelveLix.Tests
         {
             await Reset();
             var page = await Page();
-            await Until(() => Names().Length > 0);
-            var all = Names();
+            await Until(() => Names(page).Length > 0);
+            var all = Names(page);
             var picker = Field<Picker>(page, "pckFilter");
             Assert.Equal("Tenzing Customers", picker.Items[1]);
             picker.SelectedIndex = 1;
             Button(page, "Apply Filters").SendClicked();
-            await Until(() => Names().Length < all.Length);
-            Assert.Equal(new[] { "Cermak Tap House", "Stickney Station", "Berwyn Brewhouse", "Pilsen Social" }, Names());
+            await Until(() => Names(page).Length < all.Length);
+            Assert.Equal(new[] { "Cermak Tap House", "Stickney Station", "Berwyn Brewhouse", "Pilsen Social" }, Names(page));
 
             picker.SelectedIndex = 0;
             Button(page, "Apply Filters").SendClicked();
-            await Until(() => Names().Length == all.Length);
+            await Until(() => Names(page).Length == all.Length);
         }
 
         [Fact]
@@ -118,10 +119,10 @@ namespace TelveLix.Tests
             var toggle = Field<Image>(page, "btnSwitchMapList");
             Tap(toggle);
             Assert.True(map.IsVisible);
-            Assert.False(List().IsVisible);
+            Assert.False(List(page).IsVisible);
             Tap(toggle);
             Assert.False(map.IsVisible);
-            Assert.True(List().IsVisible);
+            Assert.True(List(page).IsVisible);
         }
 
         [Fact]
@@ -133,7 +134,7 @@ namespace TelveLix.Tests
             var location = Field<Entry>(page, "tbLocation");
             location.Text = "Oak Park";
             location.SendCompleted();
-            await Until(() => Names().FirstOrDefault() == "Oak Park Wine & Cheese");
+            await Until(() => Names(page).FirstOrDefault() == "Oak Park Wine & Cheese");
 
             Tap(Field<Label>(page, "lblUseCurrent"));
             await Pushed<EnableLocation>();
@@ -160,7 +161,7 @@ namespace TelveLix.Tests
     public class CustomerSearchTests
     {
         static CustomerSearch Page() => (CustomerSearch)Home().Children[1];
-        static ListView List() => Field<ListView>(Page(), "lstCustomers");
+        static ListView List(CustomerSearch page) => Field<ListView>(page, "lstCustomers");
 
         [Fact]
         public async Task ANameListsTheMatchingCustomersAndARowOpensOne()
@@ -169,11 +170,11 @@ namespace TelveLix.Tests
             var page = Page();
             Field<Entry>(page, "tbCustomer").Text = " cicero ";
             Button(page, "Search").SendClicked();
-            await Until(() => Items<SearchTermResponse>(List()).Count == 1);
-            var found = Items<SearchTermResponse>(List()).Single();
+            await Until(() => Items<SearchTermResponse>(List(page)).Count == 1);
+            var found = Items<SearchTermResponse>(List(page)).Single();
             Assert.Equal("Cicero Corner Pub", found.Name);
 
-            List().SelectedItem = found;
+            List(page).SelectedItem = found;
             Assert.Equal("2", Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
         }
 
@@ -186,7 +187,7 @@ namespace TelveLix.Tests
             entry.Text = "Nowhere Saloon";
             entry.SendCompleted();
             await Until(() => Field<Label>(page, "lblNoCustomer").IsVisible);
-            Assert.Empty(Items<SearchTermResponse>(List()));
+            Assert.Empty(Items<SearchTermResponse>(List(page)));
 
             Environment.SetEnvironmentVariable("TELVELIX_GPS", null);
             entry.SendCompleted();
