@@ -74,13 +74,16 @@ namespace TelveLix.Phone
             Appear(app.MainPage);
         }
 
+        static readonly PropertyInfo IsPlatformEnabled =
+            typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
         /// <summary>
         /// A page that the phone renders is ready for its alerts.
         /// </summary>
         static void Render(Element element)
         {
             if (element is Page page)
-                typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(page, true);
+                IsPlatformEnabled.SetValue(page, true);
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Render(child);
         }

@@ -45,17 +45,13 @@ namespace TelveLix.Server
 
             app.MapPost("/bar/SearchForBars", (JsonObject req) =>
             {
-                var term = (string)req["term"] ?? "";
-                return new JsonArray(bars
-                    .Where(b => term.Length >= MinimumTermLength && ((string)b["Name"]).Contains(term, StringComparison.OrdinalIgnoreCase))
-                    .Select(b => b.DeepClone()).ToArray());
+                return new JsonArray(bars.Where(b => NameMatches(b, req)).Select(b => b.DeepClone()).ToArray());
             });
 
             app.MapPost("/bar/GetBrandsWithLocation", (JsonObject req) =>
             {
-                var term = (string)req["term"] ?? "";
                 return new JsonArray(products.Values
-                    .Where(p => term.Length >= MinimumTermLength && ((string)p["Name"]).Contains(term, StringComparison.OrdinalIgnoreCase))
+                    .Where(p => NameMatches(p, req))
                     .Select(p => (JsonNode)new JsonObject { ["ID"] = (long)p["ID"], ["Name"] = (string)p["Name"] }).ToArray());
             });
 
@@ -88,6 +84,15 @@ namespace TelveLix.Server
             });
 
             return app;
+        }
+
+        /// <summary>
+        /// Whether the item's name holds the request's term, ignoring case; a short term matches nothing.
+        /// </summary>
+        static bool NameMatches(JsonNode item, JsonObject req)
+        {
+            var term = (string)req["term"] ?? "";
+            return term.Length >= MinimumTermLength && ((string)item["Name"]).Contains(term, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

@@ -40,15 +40,17 @@ namespace Xamarin.Auth
 
         public void Save(Account account, string serviceId)
         {
-            var accounts = FindAccountsForService(serviceId).Where(a => a.Username != account.Username).ToList();
-            accounts.Add(account);
-            File.WriteAllText(FileFor(serviceId), JsonConvert.SerializeObject(accounts));
+            Keep(FindAccountsForService(serviceId).Where(a => a.Username != account.Username).Append(account), serviceId);
         }
 
         public void Delete(Account account, string serviceId)
         {
-            var accounts = FindAccountsForService(serviceId).Where(a => a.Username != account.Username).ToList();
-            File.WriteAllText(FileFor(serviceId), JsonConvert.SerializeObject(accounts));
+            Keep(FindAccountsForService(serviceId).Where(a => a.Username != account.Username), serviceId);
+        }
+
+        void Keep(IEnumerable<Account> accounts, string serviceId)
+        {
+            File.WriteAllText(FileFor(serviceId), JsonConvert.SerializeObject(accounts.ToList()));
         }
     }
 }
