@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using TelveLix.Server;
@@ -71,6 +72,27 @@ namespace TelveLix.Tests
             Assert.Equal("(708) 555-0104", info.Bar.PhoneView);
             Assert.Equal("4.1 miles", info.DistanceView);
             Assert.Contains(info.Bar.Products, p => p.Name == "Lakeshore Chardonnay" && p.Categories.Single().Name == "White Wine");
+        }
+
+        [Fact]
+        public async Task UnderACommaDecimalCultureTheLocationStillReachesTheService()
+        {
+            await Reset();
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var service = new BarsWebService();
+                Assert.Equal("Cicero Corner Pub", (await service.GetBarsAsync("All", 41.830631, -87.750344)).BarDistances[0].Bar.Name);
+                Assert.Single(await service.GetBarsAsync("TAP HOUSE"));
+                Assert.Equal(2, (await service.GetBrandAutocompleteAsync("old canal")).Length);
+                Assert.Equal(3, (await service.GetBarsByBrandAsync(204)).BarDistances.Count);
+                Assert.Equal("4.1 miles", (await new CustomerWebService { CustomerID = "4" }.GetCustInfoAsync()).DistanceView);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

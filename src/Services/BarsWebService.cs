@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using System.Threading.Tasks;
 using TelveLix.Models;
@@ -26,9 +27,9 @@ namespace TelveLix.Services
         {
             var client = new HttpClient();
             client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
-            // Coordinates are concatenated with the current culture's number format, so a comma
-            // decimal separator would yield invalid JSON. Only the first page is requested.
-            var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + Latitude + ",\"Longitude\":" + Longitude + "},\"pageCount\":1}", Encoding.UTF8, "application/json");
+            // Coordinates are written in the invariant number format, so a comma decimal separator
+            // in the phone's culture can't break the JSON. Only the first page is requested.
+            var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + Latitude.ToString(CultureInfo.InvariantCulture) + ",\"Longitude\":" + Longitude.ToString(CultureInfo.InvariantCulture) + "},\"pageCount\":1}", Encoding.UTF8, "application/json");
 
             var ServiceURL = ServiceSettings.DistributorURL + "/bar/getbarsforlocation";
             if (!String.IsNullOrWhiteSpace(selectedCustomerType))
@@ -96,8 +97,9 @@ namespace TelveLix.Services
 
 			var client = new HttpClient();
 			client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
-			// The term is inserted raw, so a quote or backslash in it breaks the JSON body.
-			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"term\":\"" + term + "\"}", Encoding.UTF8, "application/json");
+			// JsonConvert.ToString quotes and escapes the term, so a quote or backslash in it stays
+			// valid JSON.
+			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude.ToString(CultureInfo.InvariantCulture) + ",\"Longitude\":" + pos.Longitude.ToString(CultureInfo.InvariantCulture) + "},\"term\":" + JsonConvert.ToString(term ?? "") + "}", Encoding.UTF8, "application/json");
 			var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/bar/SearchForBars"), content);
 
 			if (response.StatusCode == HttpStatusCode.OK)
@@ -149,7 +151,7 @@ namespace TelveLix.Services
             var client = new HttpClient();
             client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
             // The brand ID is sent as a bare JSON number, for example "brand":42.
-            var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"pageCount\":1,\"brand\":" + brandID + "}", Encoding.UTF8, "application/json");
+            var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude.ToString(CultureInfo.InvariantCulture) + ",\"Longitude\":" + pos.Longitude.ToString(CultureInfo.InvariantCulture) + "},\"pageCount\":1,\"brand\":" + brandID + "}", Encoding.UTF8, "application/json");
             var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/bar/GetBarsByBrand"), content);
 
             if (response.StatusCode == HttpStatusCode.OK)
@@ -197,8 +199,8 @@ namespace TelveLix.Services
 
 			var client = new HttpClient();
 			client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
-			// The search term is concatenated unescaped into the JSON string.
-			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"term\":\"" + searchTerm + "\"}", Encoding.UTF8, "application/json");
+			// The search term is quoted and escaped into the JSON string.
+			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude.ToString(CultureInfo.InvariantCulture) + ",\"Longitude\":" + pos.Longitude.ToString(CultureInfo.InvariantCulture) + "},\"term\":" + JsonConvert.ToString(searchTerm ?? "") + "}", Encoding.UTF8, "application/json");
 			var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/bar/GetBrandsWithLocation"), content);
 
 			if (response.StatusCode == HttpStatusCode.OK)

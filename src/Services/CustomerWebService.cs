@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Text;
@@ -55,7 +56,7 @@ namespace TelveLix.Services
 
 			var client = new HttpClient();
 			client.BaseAddress = new Uri(ServiceSettings.DistributorURL);
-			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude + ",\"Longitude\":" + pos.Longitude + "},\"ID\":\"" + CustomerID + "\"}", Encoding.UTF8, "application/json");
+			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude.ToString(CultureInfo.InvariantCulture) + ",\"Longitude\":" + pos.Longitude.ToString(CultureInfo.InvariantCulture) + "},\"ID\":\"" + CustomerID + "\"}", Encoding.UTF8, "application/json");
 			var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/bar/getbar"), content);
 
 			var ret = response.Content.ReadAsStringAsync().Result;
