@@ -192,6 +192,12 @@ namespace TelveLix.Tests
             Assert.Equal("Successfully sent feedback.", result.Text);
             Assert.Contains("More bars on the map\n\n" + Summary, DistributorServer.Feedback);
             Assert.False(Field<Button>(page, "btnSendFeedback").IsVisible);
+
+            var early = new About();
+            Field<Editor>(early, "tbFeedback").Text = "Sent before the summary";
+            Button(early, "Send Feedback").SendClicked();
+            await Until(() => Field<Label>(early, "lblResult").IsVisible);
+            Assert.Contains("Sent before the summary\n\n", DistributorServer.Feedback);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TelveLix.ContentPages;
@@ -102,7 +103,7 @@ namespace TelveLix.Tests
                 Tap(Find<Label>(tab, l => l.Text == "(708) 555-0101"));
                 Tap(Image(tab, "callbutton.png"));
                 await Until(() => PhonePlatform.OpenedUris.Count == 4);
-                var maps = "geo:0,0?q=5200%20W%20Cermak%20Rd,%20Cicero,%20IL%2060804(Cermak Tap House)";
+                var maps = "geo:0,0?q=5200%20W%20Cermak%20Rd%2C%20Cicero%2C%20IL%2060804(Cermak Tap House)";
                 Assert.Equal(new[] { maps, maps, "tel:7085550101", "tel:7085550101" }, PhonePlatform.OpenedUris.Select(u => u.OriginalString));
             }
         }
@@ -118,13 +119,52 @@ namespace TelveLix.Tests
                 PhonePlatform.AlertAnswer = true;
                 Tap(Image(tab, "mapbutton.png"));
                 await Until(() => PhonePlatform.OpenedUris.Count == 1);
-                Assert.Equal("http://maps.apple.com/maps?q=5700+S+Cicero+Ave,+Chicago,+IL+60638&sll=41.7868,-87.7522", PhonePlatform.OpenedUris[0].OriginalString);
+                Assert.Equal("http://maps.apple.com/maps?q=5700+S+Cicero+Ave%2C+Chicago%2C+IL+60638&sll=41.7868,-87.7522", PhonePlatform.OpenedUris[0].OriginalString);
 
                 PhonePlatform.AlertAnswer = false;
                 Tap(Image(tab, "callbutton.png"));
                 Tap(Image(tab, "mapbutton.png"));
                 await Task.Delay(100);
                 Assert.Single(PhonePlatform.OpenedUris);
+            }
+        }
+
+        [Fact]
+        public async Task ASecondCustomerLeavesTheFirstCustomersListsAlone()
+        {
+            await Reset();
+            var first = await Open("1", "Cermak Tap House");
+            var lists = first.Children.Select(List).ToArray();
+            var names = first.Children.Select(Names).ToArray();
+            var second = await Open("4", "Oak Park Wine & Cheese");
+            for (var i = 0; i < 4; i++)
+            {
+                Assert.Same(lists[i], List(first.Children[i]));
+                Assert.Contains(lists[i], All(first.Children[i]));
+                Assert.Equal(names[i], Names(first.Children[i]));
+                Assert.NotSame(lists[i], List(second.Children[i]));
+            }
+        }
+
+        [Fact]
+        public async Task AnAddressWithASuiteSignOrNoneStillOpensMapsAtTheCustomer()
+        {
+            var bar = new Bar { ID = "99", Name = "Annex", Latitude = "41.8", Longitude = "-87.7", AddressViewOneLine = "100 Main St #2 & Annex, Cicero", AddressViewTwoLines = "100 Main St #2", PhoneView = "", Products = new List<Product>() };
+            foreach (var (platform, oneLine, maps) in new[]
+            {
+                ("iOS", bar.AddressViewOneLine, "http://maps.apple.com/maps?q=100+Main+St+%232+%26+Annex%2C+Cicero&sll=41.8,-87.7"),
+                ("Android", bar.AddressViewOneLine, "geo:0,0?q=100%20Main%20St%20%232%20%26%20Annex%2C%20Cicero(Annex)"),
+                ("Android", null, "geo:0,0?q=41.8,-87.7(Annex)")
+            })
+            {
+                await Reset(platform);
+                bar.AddressViewOneLine = oneLine;
+                var info = new Models.CustomerInfo { Bar = bar };
+                var tabs = await Push(new TabbedPage { Children = { new CustomerDetailWine(info), new CustomerDetailSpirits(info), new CustomerDetailBeer(info), new CustomerDetailNonAlc(info) } });
+                foreach (var tab in tabs.Children)
+                    Tap(Find<Label>(tab, l => l.Text == "100 Main St #2"));
+                await Until(() => PhonePlatform.OpenedUris.Count == 4);
+                Assert.All(PhonePlatform.OpenedUris, uri => Assert.Equal(maps, uri.OriginalString));
             }
         }
 

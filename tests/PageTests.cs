@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using TelveLix.ContentPages;
 using TelveLix.Models;
@@ -111,6 +113,53 @@ namespace TelveLix.Tests
         }
 
         [Fact]
+        public async Task ASecondPageKeepsItsOwnListAndARowOpensOneCustomer()
+        {
+            await Reset();
+            var first = await Page();
+            await Until(() => Names(first).FirstOrDefault() == "Cicero Corner Pub");
+            Environment.SetEnvironmentVariable("TELVELIX_GPS", "41.878114,-87.629798");
+            var second = await Push(new WhatsNear());
+            await Until(() => Names(second).FirstOrDefault() == "Loop Rooftop");
+            Assert.Equal("Cicero Corner Pub", Names(first).First());
+
+            List(second).SelectedItem = Items<BarDistance>(List(second))[0];
+            await Pushed<CustomerInfo>();
+            List(second).SelectedItem = null;
+            await Task.Delay(200);
+            Assert.Single(StartedApp.MainPage.Navigation.ModalStack.OfType<CustomerInfo>());
+        }
+
+        [Fact]
+        public async Task PinsStandAtTheCustomersUnderACommaCultureAndOneWithoutCoordinatesIsLeftOff()
+        {
+            await Reset();
+            var page = await Page();
+            await Until(() => Names(page).Length > 2);
+            var bars = Items<BarDistance>(List(page));
+            var map = Field<Map>(page, "map");
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                List(page).SendRefreshing();
+                await Until(() => !List(page).IsRefreshing);
+                Assert.Equal(bars.Select(b => (double.Parse(b.Bar.Latitude, CultureInfo.InvariantCulture), double.Parse(b.Bar.Longitude, CultureInfo.InvariantCulture))),
+                    map.Pins.Select(p => (p.Position.Latitude, p.Position.Longitude)));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            var unmapped = new BarDistance { Bar = new Bar { ID = "0", Name = "Unmapped", Latitude = "", Longitude = "" } };
+            var setPins = typeof(WhatsNear).GetMethod("SetMapPins", BindingFlags.Instance | BindingFlags.NonPublic);
+            await (Task)setPins.Invoke(page, new object[] { bars.Take(2).Append(unmapped).ToList() });
+            Assert.Equal(bars.Take(2).Select(b => b.Bar.Name), map.Pins.Select(p => p.Label));
+            Assert.InRange(map.VisibleRegion.Radius.Meters, bars[1].Distance * 1609.344 * 0.99, bars[1].Distance * 1609.344 * 1.01);
+        }
+
+        [Fact]
         public async Task OnIosTheMapAndTheListTakeTurns()
         {
             await Reset();
@@ -176,6 +225,22 @@ namespace TelveLix.Tests
 
             List(page).SelectedItem = found;
             Assert.Equal("2", Field<string>(await Pushed<CustomerInfo>(), "CustomerID"));
+        }
+
+        [Fact]
+        public async Task ASecondPageOpensOneCustomerAndAClearedSelectionNone()
+        {
+            await Reset();
+            Page();
+            var second = await Push(new CustomerSearch());
+            Field<Entry>(second, "tbCustomer").Text = "cicero";
+            Button(second, "Search").SendClicked();
+            await Until(() => Items<SearchTermResponse>(List(second)).Count == 1);
+            List(second).SelectedItem = Items<SearchTermResponse>(List(second))[0];
+            await Pushed<CustomerInfo>();
+            List(second).SelectedItem = null;
+            await Task.Delay(200);
+            Assert.Single(StartedApp.MainPage.Navigation.ModalStack.OfType<CustomerInfo>());
         }
 
         [Fact]

@@ -52,8 +52,8 @@ namespace TelveLix.Tests
         static MainTabPage home;
 
         /// <summary>
-        /// The home tabs, shown as the main page. One instance serves every test, since WhatsNear's
-        /// list and its handlers are static; it is built on iOS, whose layout holds the map.
+        /// The home tabs, shown as the main page. One instance serves every test; it is built on iOS,
+        /// whose layout holds the map.
         /// </summary>
         public static MainTabPage Home()
         {

@@ -167,6 +167,7 @@ namespace TelveLix.ContentPages {
                 }
             } catch(Exception ex) {
                 GASConnect.Track_App_Exception("ERROR CHECKING FOR UPDATE: " + ex.Message);
+                await DisplayAlert("Update Check", "Unable to check for app updates. Please try again later.", "OK");
             }
         }
 
@@ -205,8 +206,9 @@ namespace TelveLix.ContentPages {
                 FeedbackWebService fws = new FeedbackWebService();
 
                 // Backslashes in the device summary are doubled before it is joined to the
-                // feedback, so "a\b" is sent as "a\\b".
-                bool result = await fws.Submit(tbFeedback.Text + "\n\n" + lblLocInfo.Text.Replace("\\", "\\\\"));
+                // feedback, so "a\b" is sent as "a\\b". Feedback sent before the summary is
+                // written goes without it.
+                bool result = await fws.Submit(tbFeedback.Text + "\n\n" + (lblLocInfo.Text ?? "").Replace("\\", "\\\\"));
                 lblResult.IsVisible = true;
                 if(result) {
                     lblResult.Text = "Successfully sent feedback.";

@@ -8,14 +8,10 @@ using FormsBinding = Xamarin.Forms.Binding;
 
 namespace TelveLix.ContentPages
 {
-	/// <summary>
-	/// The two list views are static, so every BrandSearch instance shares the same lists, their
-	/// items and their visibility.
-	/// </summary>
 	class BrandSearch : ContentPage
 	{
-        static ListView lstCustomers = new ListView();
-        static ListView lstBrands = new ListView();
+        ListView lstCustomers = new ListView();
+        ListView lstBrands = new ListView();
         Entry tbBrand;
         Label lblNoBrands;
         Label lblNoCustomer;

@@ -11,12 +11,7 @@ namespace TelveLix.ContentPages
 {
     class CustomerDetailBeer : ContentPage
     {
-        /// <summary>
-        /// This list is static, so every page built by the second constructor shares the same
-        /// ListView, with its template, items and visibility. The last page built decides what all
-        /// of them show.
-        /// </summary>
-        private static ListView lstBrands = new ListView();
+        private ListView lstBrands = new ListView();
         private string CustomerID = "";
         private string AllCategory = "Select a beer category";
         private Picker pickCategory = new Picker();
@@ -205,8 +200,7 @@ namespace TelveLix.ContentPages
             stackLayoutLogos.Children.Add(imgTenzing);
             stackLayoutLogos.Children.Add(imgNew);
 
-            // The template and binding are set again on the shared static list each time a page is
-            // built. Each BrandResult binds to the product's Name.
+            // Each BrandResult binds to the product's Name.
             lstBrands.ItemTemplate = new DataTemplate(typeof(BrandResult));
             lstBrands.ItemTemplate.SetBinding(BrandResult.NameProperty, "Name");
 
@@ -528,17 +522,17 @@ namespace TelveLix.ContentPages
                 // Latitude and longitude are joined as "lat,long", for example "51.5,-0.12". This
                 // is used as the map query when no address is given.
                 var location = string.Format("{0},{1}", latitude, longitude);                
-                // The address is escaped only for the Android geo link. The Apple maps link uses
-                // the raw address with spaces turned into "+", for example "1 Main St" becomes
-                // "1+Main+St".
-                var loc = Uri.EscapeUriString(address);
+                // The address is escaped for the Android geo link. The Apple maps link escapes it
+                // as a form value, with spaces turned into "+", for example "1 Main St #2" becomes
+                // "1+Main+St+%232".
+                var loc = Uri.EscapeDataString(address ?? "");
                 var url = "";
                 switch (Device.RuntimePlatform)
                 {
                     case Device.iOS:
                         // sll passes the coordinates as a hint near the searched address, so a
                         // vague address can still resolve close to the venue.
-                        url = string.Format("http://maps.apple.com/maps?q={0}&sll={1}", string.IsNullOrWhiteSpace(address) ? location : address.Replace(' ', '+'), location);
+                        url = string.Format("http://maps.apple.com/maps?q={0}&sll={1}", string.IsNullOrWhiteSpace(address) ? location : System.Net.WebUtility.UrlEncode(address), location);
                         break;
                     case Device.Android:
                         // Android geo URIs show the text in brackets as the marker label, for
@@ -547,7 +541,7 @@ namespace TelveLix.ContentPages
                         url = string.Format("geo:0,0?q={0}({1})", string.IsNullOrWhiteSpace(loc) ? location : loc, name);
                         break;
                     default:
-                        url = string.Format("http://maps.apple.com/maps?q={0}&sll={1}", string.IsNullOrWhiteSpace(address) ? location : address.Replace(' ', '+'), location);
+                        url = string.Format("http://maps.apple.com/maps?q={0}&sll={1}", string.IsNullOrWhiteSpace(address) ? location : System.Net.WebUtility.UrlEncode(address), location);
                         break;
                 }
                 Device.OpenUri(new Uri(url)); // opens phone map app with the customer location as a marker

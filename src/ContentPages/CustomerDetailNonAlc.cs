@@ -13,11 +13,7 @@ namespace TelveLix.ContentPages
         private string CustomerID = "";
         private string AllCategory = "Select a non-alcoholic category";
 
-        /// <summary>
-        /// lstBrands is static, so every instance of this page shares one ListView. Its template,
-        /// source and visibility are overwritten by whichever constructor ran last.
-        /// </summary>
-        private static ListView lstBrands = new ListView();
+        private ListView lstBrands = new ListView();
         private Picker pickCategory = new Picker();
         private int selectedType = 3;
 
@@ -491,17 +487,17 @@ namespace TelveLix.ContentPages
                 // iOS search-location hint either way. For example, latitude "41.8" and longitude
                 // "-87.6" give "41.8,-87.6".
                 var coords = string.Format("{0},{1}", latitude, longitude);
-                var encoded = Uri.EscapeUriString(address);
+                var encoded = Uri.EscapeDataString(address ?? "");
 
                 string query = "";
 
                 switch (Device.RuntimePlatform)
                 {
                     case Device.iOS:
-                        // On iOS, spaces become "+" instead of being percent-escaped. For example,
-                        // "12 Main St" becomes "12+Main+St".
+                        // On iOS, the address is escaped as a form value, with spaces as "+". For
+                        // example, "12 Main St #2" becomes "12+Main+St+%232".
                         query = String.Format("http://maps.apple.com/maps?q={0}&sll={1}",
-                                                !String.IsNullOrWhiteSpace(address) ? address.Replace(' ', '+') : coords,
+                                                !String.IsNullOrWhiteSpace(address) ? System.Net.WebUtility.UrlEncode(address) : coords,
                                                 coords);
                         break;
                     case Device.Android:
@@ -514,7 +510,7 @@ namespace TelveLix.ContentPages
                         break;
                     default:
                         query = String.Format("http://maps.apple.com/maps?q={0}&sll={1}",
-                                                !String.IsNullOrWhiteSpace(address) ? address.Replace(' ', '+') : coords,
+                                                !String.IsNullOrWhiteSpace(address) ? System.Net.WebUtility.UrlEncode(address) : coords,
                                                 coords);
                         break;
                 }

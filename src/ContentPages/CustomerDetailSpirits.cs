@@ -502,16 +502,16 @@ namespace TelveLix.ContentPages
                 // Coordinates as "lat,long", used as the map query when there is no address and as
                 // the search location hint on iOS.
                 var query = String.Format("{0},{1}", latitude, longitude);
-                var escapedaddress = System.Uri.EscapeUriString(address);
+                var escapedaddress = System.Uri.EscapeDataString(address ?? "");
 
                 var uri = "";
 
                 switch (Device.RuntimePlatform)
                 {
                     case Device.iOS:
-                        // Spaces in the address become "+" for the Apple Maps query string; a
+                        // The address is escaped for the Apple Maps query string, spaces as "+"; a
                         // blank address falls back to the coordinates.
-                        uri = String.Format("http://maps.apple.com/maps?q={0}&sll={1}", (string.IsNullOrWhiteSpace(address) ? query : address.Replace(' ', '+')), query);
+                        uri = String.Format("http://maps.apple.com/maps?q={0}&sll={1}", (string.IsNullOrWhiteSpace(address) ? query : System.Net.WebUtility.UrlEncode(address)), query);
                         break;
                     case Device.Android:
                         // Android geo URI: the label in parentheses after the query is the pin
@@ -519,7 +519,7 @@ namespace TelveLix.ContentPages
                         uri = String.Format("geo:0,0?q={0}({1})", (string.IsNullOrWhiteSpace(escapedaddress) ? query : escapedaddress), adjustedName);
                         break;
                     default:
-                        uri = String.Format("http://maps.apple.com/maps?q={0}&sll={1}", (string.IsNullOrWhiteSpace(address) ? query : address.Replace(' ', '+')), query);
+                        uri = String.Format("http://maps.apple.com/maps?q={0}&sll={1}", (string.IsNullOrWhiteSpace(address) ? query : System.Net.WebUtility.UrlEncode(address)), query);
                         break;
                 }
 
@@ -575,10 +575,6 @@ namespace TelveLix.ContentPages
             }
         }
 
-        /// <summary>
-        /// Static, so every instance of this page shares one ListView; the item template and source
-        /// set in the second constructor affect any other live instance.
-        /// </summary>
-        private static ListView lstBrands = new ListView();
+        private ListView lstBrands = new ListView();
 	}
 }

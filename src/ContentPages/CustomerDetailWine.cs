@@ -12,12 +12,7 @@ namespace TelveLix.ContentPages
     class CustomerDetailWine : ContentPage
     {
         private string CustomerID = "";
-        /// <summary>
-        /// The list is static, so every instance of this page shares one ListView. Each constructor
-        /// that takes a CustomerInfo replaces its template, items and layout settings, so the
-        /// latest page built decides what any earlier instance shows.
-        /// </summary>
-        private static ListView lstBrands = new ListView();
+        private ListView lstBrands = new ListView();
         private string AllCategory = "Select a wine category";
         Picker pickCategory = new Picker();
         private int selectedType;
@@ -374,9 +369,9 @@ namespace TelveLix.ContentPages
                 // splitting the query string, for example "Bar & Grill" becomes "Bar and Grill".
                 string nameEscaped = name.Replace("&", "and");
                 string location = $"{latitude},{longitude}";
-                // query is escaped only for the Android geo URI. iOS and other platforms instead
-                // replace spaces with '+' in the raw address.
-                string query = System.Uri.EscapeUriString(address);
+                // query is escaped for the Android geo URI. iOS and other platforms escape the
+                // address as a form value, with spaces as '+'.
+                string query = System.Uri.EscapeDataString(address ?? "");
                 string geoUriScheme = "";
 
                 switch (Device.RuntimePlatform)
@@ -385,7 +380,7 @@ namespace TelveLix.ContentPages
                         // The q parameter falls back to "lat,long" when there is no address. sll
                         // always passes the coordinates as a search hint, for example
                         // q=12+Main+St&sll=41.8,-87.6.
-                        geoUriScheme = $"http://maps.apple.com/maps?q={(string.IsNullOrWhiteSpace(address) ? location : address.Replace(' ', '+'))}&sll={location}";
+                        geoUriScheme = $"http://maps.apple.com/maps?q={(string.IsNullOrWhiteSpace(address) ? location : System.Net.WebUtility.UrlEncode(address))}&sll={location}";
                         break;
                     case Device.Android:
 
@@ -395,7 +390,7 @@ namespace TelveLix.ContentPages
                         geoUriScheme = $"geo:0,0?q={(string.IsNullOrWhiteSpace(query) ? location : query)}({nameEscaped})";
                         break;
                     default:
-                        geoUriScheme = $"http://maps.apple.com/maps?q={(string.IsNullOrWhiteSpace(address) ? location : address.Replace(' ', '+'))}&sll={location}";
+                        geoUriScheme = $"http://maps.apple.com/maps?q={(string.IsNullOrWhiteSpace(address) ? location : System.Net.WebUtility.UrlEncode(address))}&sll={location}";
                         break;
                 }
                 Device.OpenUri(new Uri(geoUriScheme));

@@ -13,11 +13,7 @@ namespace TelveLix.ContentPages
     {
         Entry tbCustomer;
         Label lblNoCustomer;
-        /// <summary>
-        /// Static, so one ListView instance and its last results are shared by every CustomerSearch
-        /// page created.
-        /// </summary>
-        static ListView lstCustomers = new ListView();
+        ListView lstCustomers = new ListView();
         ActivityIndicator ai;
 
 
@@ -152,9 +148,12 @@ namespace TelveLix.ContentPages
 				lstCustomers.VerticalOptions = LayoutOptions.FillAndExpand;
 				lstCustomers.HasUnevenRows = true; //enables changing height of ListView cells - not the same as TableView
 				// Selecting a row opens its customer modally using the item's ID. Reselecting the
-				// same row without clearing the selection does not raise this event again.
+				// same row without clearing the selection does not raise this event again, and a
+				// cleared selection opens nothing.
 				lstCustomers.ItemSelected += async (sender, e) => {
 					var obj = (SearchTermResponse)e.SelectedItem;
+					if (obj == null)
+						return;
 					await Navigation.PushModalAsync(new CustomerInfo(obj.ID));
 				};
 

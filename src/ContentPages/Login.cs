@@ -130,8 +130,7 @@ namespace TelveLix.ContentPages
 
             ai.IsRunning = true;
             ai.IsEnabled = true;
-            // Binds to this page's IsBusy. Nothing on this page sets IsBusy, so the spinner only
-            // shows if something else sets it.
+            // Binds to this page's IsBusy, which is set while a login request is pending.
             ai.BindingContext = this;
             ai.SetBinding(ActivityIndicator.IsVisibleProperty, new Binding("IsBusy"));
 
@@ -238,10 +237,14 @@ namespace TelveLix.ContentPages
 
         /// <summary>
         /// An async void event handler: any exception is caught here and shown in the label,
-        /// because nothing awaits this method to receive it.
+        /// because nothing awaits this method to receive it. A press while a login is pending
+        /// does nothing.
         /// </summary>
         async void BtnSubmit_Clicked(object sender, EventArgs e)
         {
+            if (IsBusy)
+                return;
+            IsBusy = true;
             try
             {
                 // If either field is blank the click does nothing, and no message is shown.
@@ -271,6 +274,7 @@ namespace TelveLix.ContentPages
             {
                 lblNotLoggedIn.Text = "ERROR: " + x.Message;
             }
+            IsBusy = false;
         }
     }
 }

@@ -2,6 +2,7 @@ using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using TelveLix.Design;
 using TelveLix.Models;
@@ -26,11 +27,7 @@ namespace TelveLix.ContentPages
         private Picker pckFilter;
         private Label showFilterDistance;
         private Image btnSwitchMapList;
-        /// <summary>
-        /// Static, so one ListView and its event handlers are shared by every WhatsNear instance.
-        /// Each constructor call adds another ItemSelected and Refreshing handler to it.
-        /// </summary>
-        private static ListView lstCustomers = new ListView();
+        private ListView lstCustomers = new ListView();
         private Map map;
         private Label lblUseCurrent;
         private Label lblNoCustomers;
@@ -294,8 +291,10 @@ namespace TelveLix.ContentPages
             lstCustomers.ItemSelected += async (sender, e) =>
             {
                 // The cast assumes ItemsSource holds BarDistance items, which RefreshCustomers
-                // sets.
+                // sets. A cleared selection raises this event with no item, which opens nothing.
                 var item = (BarDistance)e.SelectedItem;
+                if (item == null)
+                    return;
                 await Navigation.PushModalAsync(new CustomerInfo(item.Bar.ID));
             };
         }
@@ -513,11 +512,11 @@ namespace TelveLix.ContentPages
                     try
                     {
                         // A customer whose coordinates fail to convert is skipped by the empty
-                        // catch, so the map can show fewer pins than the list. The radius
-                        // calculation after the loop is not protected this way.
+                        // catch, so the map can show fewer pins than the list. The service sends
+                        // the coordinates with a "." whatever the phone's culture.
                         var position = new Xamarin.Forms.Maps.Position(
-                            Convert.ToDouble(bar.Bar.Latitude),
-                            Convert.ToDouble(bar.Bar.Longitude));
+                            Convert.ToDouble(bar.Bar.Latitude, CultureInfo.InvariantCulture),
+                            Convert.ToDouble(bar.Bar.Longitude, CultureInfo.InvariantCulture));
                         var pin = new Pin
                         {
                             Type = Xamarin.Forms.Maps.PinType.Place,
@@ -536,14 +535,10 @@ namespace TelveLix.ContentPages
                     catch { }
                 }
 
-                // The last entry is taken as the farthest customer, so this relies on the service
-                // returning results sorted by ascending distance. The list is known to be
-                // non-empty here.
-                var areaBar = BarDistances[BarDistances.Count - 1];
-
-                var farthestCustomerLocation = new Xamarin.Forms.Maps.Position(
-                    Convert.ToDouble(areaBar.Bar.Latitude),
-                    Convert.ToDouble(areaBar.Bar.Longitude));
+                // The last pin is taken as the farthest customer, so this relies on the service
+                // returning results sorted by ascending distance. A customer whose coordinates
+                // failed to convert has no pin; with no pin at all the search point stands in.
+                var farthestCustomerLocation = map.Pins.Count > 0 ? map.Pins[map.Pins.Count - 1].Position : pinLocation;
 
                 // distance() with 'K' returns kilometres and Distance takes metres, hence the
                 // factor of 1000. For example, 2.5 km gives a 2500 m radius, so the map shows
