@@ -17,7 +17,7 @@ namespace TelveLix.Design
             BindableProperty.Create("Name", typeof(string), typeof(CustomerSearchResult), default(string));
 
         private StackLayout cellWrapper = new StackLayout();
-		private StackLayout verticalLayout = new StackLayout();
+		private StackLayout horizontalLayout = new StackLayout();
 		private Label BrandName = new Label();
 
 		public BrandResult()
@@ -25,13 +25,13 @@ namespace TelveLix.Design
 			cellWrapper.BackgroundColor = Color.FromHex("#B9B3A5");
 			cellWrapper.Padding = new Thickness(5, 5, 5, 5);
 
-			verticalLayout.Orientation = StackOrientation.Horizontal;
+			horizontalLayout.Orientation = StackOrientation.Horizontal;
 
 			BrandName.TextColor = Color.Black;
 			BrandName.VerticalOptions = LayoutOptions.CenterAndExpand;
-			verticalLayout.Children.Add(BrandName);
+			horizontalLayout.Children.Add(BrandName);
 
-			cellWrapper.Children.Add(verticalLayout);
+			cellWrapper.Children.Add(horizontalLayout);
 
             this.View = cellWrapper;
         }
