@@ -71,23 +71,23 @@ namespace TelveLix.ContentPages
 
 
 
-            Label myLabel = new Label();
-            myLabel.HorizontalTextAlignment = TextAlignment.Center;
-            myLabel.TextColor = Color.Black;
-            myLabel.Padding = new Thickness(10);
+            Label lblNotice = new Label();
+            lblNotice.HorizontalTextAlignment = TextAlignment.Center;
+            lblNotice.TextColor = Color.Black;
+            lblNotice.Padding = new Thickness(10);
 
             // Only the iOS text adds the note about allowing the browser location access; the
             // Android and default texts are identical.
             switch (Device.RuntimePlatform)
             {
                 case Device.iOS:
-                    myLabel.Text = "The Sollemex IT Team is decommissioning the What's on Tap iOS and Android apps. The What's on Tap website will continue to be the best place to find Sollemex brands and products available at customer locations. For easier access, we recommend users create a website shortcut on their mobile device's home screen. Please make sure that your device's web browser is allowed location access in your device settings.";
+                    lblNotice.Text = "The Sollemex IT Team is decommissioning the What's on Tap iOS and Android apps. The What's on Tap website will continue to be the best place to find Sollemex brands and products available at customer locations. For easier access, we recommend users create a website shortcut on their mobile device's home screen. Please make sure that your device's web browser is allowed location access in your device settings.";
                     break;
                 case Device.Android:
-                    myLabel.Text = "The Sollemex IT Team is decommissioning the What's on Tap iOS and Android apps. The What's on Tap website will continue to be the best place to find Sollemex brands and products available at customer locations. For easier access, we recommend users create a website shortcut on their mobile device's home screen.";
+                    lblNotice.Text = "The Sollemex IT Team is decommissioning the What's on Tap iOS and Android apps. The What's on Tap website will continue to be the best place to find Sollemex brands and products available at customer locations. For easier access, we recommend users create a website shortcut on their mobile device's home screen.";
                     break;
                 default:
-                    myLabel.Text = "The Sollemex IT Team is decommissioning the What's on Tap iOS and Android apps. The What's on Tap website will continue to be the best place to find Sollemex brands and products available at customer locations. For easier access, we recommend users create a website shortcut on their mobile device's home screen.";
+                    lblNotice.Text = "The Sollemex IT Team is decommissioning the What's on Tap iOS and Android apps. The What's on Tap website will continue to be the best place to find Sollemex brands and products available at customer locations. For easier access, we recommend users create a website shortcut on their mobile device's home screen.";
                     break;
             }
 
@@ -105,11 +105,11 @@ namespace TelveLix.ContentPages
 
 
             // This label introduces both instruction buttons, including the Android one.
-            Label myLabelOpenIOS = new Label();
-            myLabelOpenIOS.HorizontalTextAlignment = TextAlignment.Center;
-            myLabelOpenIOS.TextColor = Color.Black;
-            myLabelOpenIOS.Padding = new Thickness(10);
-            myLabelOpenIOS.Text = "You can still add an icon on your home screen to replace this app on your device. Instructions can be found below.";
+            Label lblInstructions = new Label();
+            lblInstructions.HorizontalTextAlignment = TextAlignment.Center;
+            lblInstructions.TextColor = Color.Black;
+            lblInstructions.Padding = new Thickness(10);
+            lblInstructions.Text = "You can still add an icon on your home screen to replace this app on your device. Instructions can be found below.";
 
             btnOpenIOS = new Button();
             btnOpenIOS.TextColor = Color.FromRgb(204, 51, 51);
@@ -131,9 +131,9 @@ namespace TelveLix.ContentPages
             {
                 Children = {
                     headerStack,
-                    myLabel,
+                    lblNotice,
                     btnOpenELBEREL,
-                    myLabelOpenIOS,
+                    lblInstructions,
                     btnOpenIOS,
                     btnOpenAndroid
                 }

@@ -87,12 +87,12 @@ namespace TelveLix.ContentPages
             btnSubmit.HorizontalOptions = LayoutOptions.Center;
             // The button only closes the page and does not check location itself; the page that
             // opened this one has to check again when it reappears.
-            btnSubmit.Clicked += (e, x) =>
+            btnSubmit.Clicked += (sender, e) =>
             {
                 Navigation.PopModalAsync();
             };
 
-            Label lblNotLoggedIn = new Label()
+            Label lblInstructions = new Label()
             {
                 HorizontalTextAlignment = TextAlignment.Center,
                 TextColor = Color.Black,
@@ -103,13 +103,13 @@ namespace TelveLix.ContentPages
             switch (Device.RuntimePlatform)
             {
                 case Device.iOS:
-                    lblNotLoggedIn.Text = "Open 'Settings', then tap 'Privacy', and then tap 'Location Services'. Select 'What's on Tap' and then tap 'While Using the App'";
+                    lblInstructions.Text = "Open 'Settings', then tap 'Privacy', and then tap 'Location Services'. Select 'What's on Tap' and then tap 'While Using the App'";
                     break;
                 case Device.Android:
-                    lblNotLoggedIn.Text = "Open 'Settings', then tap 'Location', select 'What's on Tap' and then tap 'Permissions'. Set to 'Your Location' to 'On'.";
+                    lblInstructions.Text = "Open 'Settings', then tap 'Location', select 'What's on Tap' and then tap 'Permissions'. Set to 'Your Location' to 'On'.";
                     break;
                 default:
-                    lblNotLoggedIn.Text = "Open 'Settings', then tap 'Privacy', and then tap 'Location Services'. Select 'What's on Tap' and then tap 'While Using the App'";
+                    lblInstructions.Text = "Open 'Settings', then tap 'Privacy', and then tap 'Location Services'. Select 'What's on Tap' and then tap 'While Using the App'";
                     break;
             }
 
@@ -130,7 +130,7 @@ namespace TelveLix.ContentPages
                                   TextColor = Color.Black,
                                   Margin = new Thickness(10)
                               },
-                    lblNotLoggedIn,
+                    lblInstructions,
                     new Label {
                                   HorizontalTextAlignment = TextAlignment.Center,
                                   Text = "Once you have granted access to your location, click the button below.",
