@@ -75,8 +75,8 @@ namespace TelveLix.ContentPages
             imgHeader.HorizontalOptions = LayoutOptions.CenterAndExpand;
 
             //adding gestures to go back to the main page
-            var tapGestureRecognizer2 = new TapGestureRecognizer();
-            tapGestureRecognizer2.Command = new Command(
+            var logoTapGestureRecognizer = new TapGestureRecognizer();
+            logoTapGestureRecognizer.Command = new Command(
                 () =>
                 {
                     // In this loading view the logo pops the modal page, while the arrow replaces
@@ -84,7 +84,7 @@ namespace TelveLix.ContentPages
                     Navigation.PopModalAsync();
                     return;
                 });
-            imgHeader.GestureRecognizers.Add(tapGestureRecognizer2);
+            imgHeader.GestureRecognizers.Add(logoTapGestureRecognizer);
 
             //arrow to go back to homepage
             var imgHome = new Image();
@@ -93,8 +93,8 @@ namespace TelveLix.ContentPages
             // The negative right margin pulls the logo toward the arrow so the centred logo is not
             // pushed off centre by the icon widths.
             imgHome.Margin = new Thickness(0, 0, -35, 0);
-            var tapGestureRecognizer3 = new TapGestureRecognizer();
-            tapGestureRecognizer3.Command = new Command(
+            var arrowTapGestureRecognizer = new TapGestureRecognizer();
+            arrowTapGestureRecognizer.Command = new Command(
                 () =>
                 {
                     var mainpageuser = new MainTabPage();
@@ -103,21 +103,21 @@ namespace TelveLix.ContentPages
                     Application.Current.MainPage = mainpageuser;
                     return;
                 });
-            imgHome.GestureRecognizers.Add(tapGestureRecognizer3);
+            imgHome.GestureRecognizers.Add(arrowTapGestureRecognizer);
 
             //gear to configure about menu
             var gear = new Image();
             gear.Source = "gearheader.png";
             gear.HorizontalOptions = LayoutOptions.End;
             gear.Margin = new Thickness(-40, 0, 5, 0);
-            var tapGestureRecognizer4 = new TapGestureRecognizer();
-            tapGestureRecognizer4.Command = new Command(
+            var gearTapGestureRecognizer = new TapGestureRecognizer();
+            gearTapGestureRecognizer.Command = new Command(
                 () =>
                 {
                     Navigation.PushModalAsync(new About());
                     return;
                 });
-            gear.GestureRecognizers.Add(tapGestureRecognizer4);
+            gear.GestureRecognizers.Add(gearTapGestureRecognizer);
 
             stackLayoutAll.Children.Add(imgHome);
             stackLayoutAll.Children.Add(imgHeader);
@@ -273,15 +273,15 @@ namespace TelveLix.ContentPages
             imgHeader.HorizontalOptions = LayoutOptions.CenterAndExpand;
 
             //adding gestures to go back to the main page
-            var tapGestureRecognizer2 = new TapGestureRecognizer();
-            tapGestureRecognizer2.Command = new Command(
+            var logoTapGestureRecognizer = new TapGestureRecognizer();
+            logoTapGestureRecognizer.Command = new Command(
                 () =>
                 {
                     var mainpageuser = new MainTabPage();
                     Application.Current.MainPage = mainpageuser;
                     return;
                 });
-            imgHeader.GestureRecognizers.Add(tapGestureRecognizer2);
+            imgHeader.GestureRecognizers.Add(logoTapGestureRecognizer);
 
             //arrow to go back to the previous page
             var imgHome = new Image();
@@ -290,28 +290,28 @@ namespace TelveLix.ContentPages
             // The margins here are smaller than in the loading view (-25 and -30 instead of -35
             // and -40), so the banner spacing differs between the two views.
             imgHome.Margin = new Thickness(0, 0, -25, 0);
-            var tapGestureRecognizer3 = new TapGestureRecognizer();
-            tapGestureRecognizer3.Command = new Command(
+            var arrowTapGestureRecognizer = new TapGestureRecognizer();
+            arrowTapGestureRecognizer.Command = new Command(
                 () =>
                 {
                     Navigation.PopModalAsync();
                     return;
                 });
-            imgHome.GestureRecognizers.Add(tapGestureRecognizer3);
+            imgHome.GestureRecognizers.Add(arrowTapGestureRecognizer);
 
             //gear to configure about menu
             var gear = new Image();
             gear.Source = "gearheader.png";
             gear.HorizontalOptions = LayoutOptions.End;
             gear.Margin = new Thickness(-30, 0, 5, 0);
-            var tapGestureRecognizer4 = new TapGestureRecognizer();
-            tapGestureRecognizer4.Command = new Command(
+            var gearTapGestureRecognizer = new TapGestureRecognizer();
+            gearTapGestureRecognizer.Command = new Command(
                 () =>
                 {
                     Navigation.PushModalAsync(new About());
                     return;
                 });
-            gear.GestureRecognizers.Add(tapGestureRecognizer4);
+            gear.GestureRecognizers.Add(gearTapGestureRecognizer);
 
             //adding the arrow, logo and gear to the top banner
             stackLayoutAll.Children.Add(imgHome);

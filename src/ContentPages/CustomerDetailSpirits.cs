@@ -385,7 +385,7 @@ namespace TelveLix.ContentPages
 				})
 			});
 
-			var iconStackLayout2 = new StackLayout
+			var buttonStackLayout = new StackLayout
 			{
 				Orientation = StackOrientation.Horizontal,
 				HorizontalOptions = LayoutOptions.Center,
@@ -427,8 +427,8 @@ namespace TelveLix.ContentPages
 				})
 			});
 
-			iconStackLayout2.Children.Add(iconDirections);
-			iconStackLayout2.Children.Add(iconCallPhone);
+			buttonStackLayout.Children.Add(iconDirections);
+			buttonStackLayout.Children.Add(iconCallPhone);
 
 			var lblName = new Label
 			{
@@ -469,7 +469,7 @@ namespace TelveLix.ContentPages
 							},
 							lblAddress,
 							lblPhone,							
-							iconStackLayout2,
+							buttonStackLayout,
                             pickCategory,
 							lstBrands,
 							emptyListlbl

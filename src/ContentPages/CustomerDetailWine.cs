@@ -77,7 +77,7 @@ namespace TelveLix.ContentPages
             topLayout.Children.Add(imgHeader);
             topLayout.Children.Add(imgGear);
 
-            ActivityIndicator activiyIndicator1 = new ActivityIndicator { IsRunning = true, IsEnabled = true, IsVisible = true };
+            ActivityIndicator activityIndicator = new ActivityIndicator { IsRunning = true, IsEnabled = true, IsVisible = true };
 
             Label lblLoading = new Label
             {
@@ -96,7 +96,7 @@ namespace TelveLix.ContentPages
 
             contentLayout.Children.Add(topLayout);
             contentLayout.Children.Add(lblLoading);
-            contentLayout.Children.Add(activiyIndicator1);
+            contentLayout.Children.Add(activityIndicator);
             contentLayout.BackgroundColor = Color.FromHex("#DCD7CA");
 
             this.Content = contentLayout;

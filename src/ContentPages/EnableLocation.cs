@@ -67,13 +67,13 @@ namespace TelveLix.ContentPages
             // The negative right margin pulls the logo 35 units left so it stays visually centred
             // despite the arrow beside it.
             backArrow.Margin = new Thickness(0, 0, -35, 0);
-            var barTapGestureRecognizer = new TapGestureRecognizer();
+            var backArrowTapGestureRecognizer = new TapGestureRecognizer();
             // The pop is not awaited, so a second tap before the animation ends can try to pop
             // again.
-            barTapGestureRecognizer.Command = new Command(() => {
+            backArrowTapGestureRecognizer.Command = new Command(() => {
                 Navigation.PopModalAsync();
             });
-            backArrow.GestureRecognizers.Add(barTapGestureRecognizer);
+            backArrow.GestureRecognizers.Add(backArrowTapGestureRecognizer);
 
             layout.Children.Add(backArrow);
             layout.Children.Add(logoImg);

@@ -76,11 +76,11 @@ namespace TelveLix.ContentPages
             backArrow.Source = "backdoublearrow.png";
             backArrow.HorizontalOptions = LayoutOptions.Start;
             backArrow.Margin = new Thickness(0,0,-35,0);
-            var barTapGestureRecognizer = new TapGestureRecognizer();
-            barTapGestureRecognizer.Command = new Command(() => {
+            var backArrowTapGestureRecognizer = new TapGestureRecognizer();
+            backArrowTapGestureRecognizer.Command = new Command(() => {
                 Navigation.PopModalAsync();
             });
-            backArrow.GestureRecognizers.Add(barTapGestureRecognizer);
+            backArrow.GestureRecognizers.Add(backArrowTapGestureRecognizer);
 
             layout.Children.Add(backArrow);
             layout.Children.Add(logoImg);
@@ -250,8 +250,8 @@ namespace TelveLix.ContentPages
                 // If either field is blank the click does nothing, and no message is shown.
                 if (!string.IsNullOrWhiteSpace(tbUsername.Text) && !string.IsNullOrWhiteSpace(tbPassword.Text))
                 {
-                    var lhService = new Services.LoginService();
-                    var loginResponse = await lhService.LoginUser(tbUsername.Text, tbPassword.Text);
+                    var loginService = new Services.LoginService();
+                    var loginResponse = await loginService.LoginUser(tbUsername.Text, tbPassword.Text);
 
                     // The flag is set before saving credentials so the bound layouts switch at
                     // once; on failure it is set to false.

@@ -426,8 +426,8 @@ namespace TelveLix.ContentPages
         private async void CheckIfUpdateAvailable()
         {
             try {
-              AppWebService client2 = new AppWebService();
-              Models.App appData = await client2.GetCurrentVersion();
+              AppWebService appWebService = new AppWebService();
+              Models.App appData = await appWebService.GetCurrentVersion();
 
               // Any difference in version string, including an older server version, counts as an
               // available update.

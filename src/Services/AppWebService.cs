@@ -25,15 +25,15 @@ namespace TelveLix.Services
 			// URL.
 			var response = await client.GetAsync(String.Format("{0}/App/CurrentVersion", AppServiceURL));
 
-			var ret = response.Content.ReadAsStringAsync().Result;
+			var json = response.Content.ReadAsStringAsync().Result;
 
-			Models.App ret2 = null;
-			if (ret != "")
+			Models.App result = null;
+			if (json != "")
 			{
-				ret2 = JsonConvert.DeserializeObject<Models.App>(ret);
+				result = JsonConvert.DeserializeObject<Models.App>(json);
 			}
 
-			return ret2;
+			return result;
 		}
 	}
 }

@@ -55,15 +55,15 @@ namespace TelveLix.Services
 
             // The body is parsed whatever the status code; an empty body yields an empty
             // SearchResponse whose BarDistances is null.
-            var ret = response.Content.ReadAsStringAsync().Result;
+            var json = response.Content.ReadAsStringAsync().Result;
 
-            SearchResponse ret2 = new SearchResponse();
-            if (ret != "")
+            SearchResponse result = new SearchResponse();
+            if (json != "")
             {
-                ret2 = JsonConvert.DeserializeObject<SearchResponse>(ret);
+                result = JsonConvert.DeserializeObject<SearchResponse>(json);
             }
 
-            return ret2;
+            return result;
         }
 
 		/// <summary>
@@ -104,14 +104,14 @@ namespace TelveLix.Services
 
 			if (response.StatusCode == HttpStatusCode.OK)
 			{
-				var ret = response.Content.ReadAsStringAsync().Result;
-				SearchTermResponse[] ret2 = null;
-				if (ret != "")
+				var json = response.Content.ReadAsStringAsync().Result;
+				SearchTermResponse[] result = null;
+				if (json != "")
 				{
-					ret2 = JsonConvert.DeserializeObject<SearchTermResponse[]>(ret);
+					result = JsonConvert.DeserializeObject<SearchTermResponse[]>(json);
 				}
 
-				return ret2;
+				return result;
 			}
 			else
 			{
@@ -156,14 +156,14 @@ namespace TelveLix.Services
 
             if (response.StatusCode == HttpStatusCode.OK)
             {
-                var ret = response.Content.ReadAsStringAsync().Result;
-                SearchResponse ret2 = new SearchResponse();
-                if (ret != "")
+                var json = response.Content.ReadAsStringAsync().Result;
+                SearchResponse result = new SearchResponse();
+                if (json != "")
                 {
-                    ret2 = JsonConvert.DeserializeObject<SearchResponse>(ret);
+                    result = JsonConvert.DeserializeObject<SearchResponse>(json);
                 }
 
-                return ret2;
+                return result;
             }
             else
             {
@@ -205,14 +205,14 @@ namespace TelveLix.Services
 
 			if (response.StatusCode == HttpStatusCode.OK)
 			{
-				var ret = response.Content.ReadAsStringAsync().Result;
-				BrandAutocomplete[] ret2 = null;
-				if (ret != "")
+				var json = response.Content.ReadAsStringAsync().Result;
+				BrandAutocomplete[] result = null;
+				if (json != "")
 				{
-					ret2 = JsonConvert.DeserializeObject<BrandAutocomplete[]>(ret);
+					result = JsonConvert.DeserializeObject<BrandAutocomplete[]>(json);
 				}
 
-				return ret2;
+				return result;
 			}
 			else
 			{

@@ -59,15 +59,15 @@ namespace TelveLix.Services
 			var content = new StringContent("{ \"locationInformation\":{ \"Latitude\":" + pos.Latitude.ToString(CultureInfo.InvariantCulture) + ",\"Longitude\":" + pos.Longitude.ToString(CultureInfo.InvariantCulture) + "},\"ID\":\"" + CustomerID + "\"}", Encoding.UTF8, "application/json");
 			var response = await client.PostAsync(new System.Uri(ServiceSettings.DistributorURL + "/bar/getbar"), content);
 
-			var ret = response.Content.ReadAsStringAsync().Result;
+			var json = response.Content.ReadAsStringAsync().Result;
 
-			CustomerInfo ret2 = new CustomerInfo();
-			if (ret != "")
+			CustomerInfo result = new CustomerInfo();
+			if (json != "")
 			{
-				ret2 = JsonConvert.DeserializeObject<CustomerInfo>(ret);
+				result = JsonConvert.DeserializeObject<CustomerInfo>(json);
 			}
 
-			return ret2;
+			return result;
 		}
     }
 }

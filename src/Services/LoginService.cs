@@ -25,10 +25,10 @@ namespace TelveLix.Services
 			var content = new StringContent("{ \"username\":" + JsonConvert.ToString(username) + ",\"password\":" + JsonConvert.ToString(password) + "}", Encoding.UTF8, "application/json");
 			var response = await client.PostAsync(new System.Uri(TMTServiceURL), content);
 
-			var ret = await response.Content.ReadAsStringAsync();
-			if (ret != "")
+			var json = await response.Content.ReadAsStringAsync();
+			if (json != "")
 			{
-				return JsonConvert.DeserializeObject<LoginResponse>(ret);
+				return JsonConvert.DeserializeObject<LoginResponse>(json);
 			}
 
 			return new LoginResponse() { IsValid = false, Message = "" };
