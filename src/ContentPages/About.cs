@@ -52,8 +52,7 @@ namespace TelveLix.ContentPages {
                 Command = new Command(() => {
                     // Tapping the logo replaces the whole main page with a new tab page instead of
                     // popping this modal.
-                    MainTabPage mainTab = new MainTabPage();
-                    Application.Current.MainPage = mainTab;
+                    Application.Current.MainPage = new MainTabPage();
                 })
             });
 

@@ -76,8 +76,7 @@ namespace TelveLix.ContentPages
                 {
                     Command = new Command(() =>
                     {
-                        MainTabPage p = new MainTabPage();
-                        Application.Current.MainPage = p;
+                        Application.Current.MainPage = new MainTabPage();
                     })
                 });
 
@@ -122,7 +121,7 @@ namespace TelveLix.ContentPages
 
             Button btnSubmit = new Button
             {
-                Text = string.Format("Search"),
+                Text = "Search",
                 TextColor = Color.FromRgb(204, 51, 51)
             };
             btnSubmit.BackgroundColor = Color.FromHex("#DCD7CA");
@@ -201,7 +200,7 @@ namespace TelveLix.ContentPages
 
             Button btnLogin = new Button
             {
-                Text = string.Format("Login"),
+                Text = "Login",
                 TextColor = Color.FromRgb(204, 51, 51)
             };
             btnLogin.BackgroundColor = Color.FromHex("#DCD7CA");

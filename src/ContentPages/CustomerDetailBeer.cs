@@ -97,10 +97,9 @@ namespace TelveLix.ContentPages
             arrowTapGestureRecognizer.Command = new Command(
                 () =>
                 {
-                    var mainpageuser = new MainTabPage();
                     // Replacing MainPage drops the whole navigation stack, including any modal
                     // pages, instead of going back one step.
-                    Application.Current.MainPage = mainpageuser;
+                    Application.Current.MainPage = new MainTabPage();
                     return;
                 });
             imgHome.GestureRecognizers.Add(arrowTapGestureRecognizer);
@@ -277,8 +276,7 @@ namespace TelveLix.ContentPages
             logoTapGestureRecognizer.Command = new Command(
                 () =>
                 {
-                    var mainpageuser = new MainTabPage();
-                    Application.Current.MainPage = mainpageuser;
+                    Application.Current.MainPage = new MainTabPage();
                     return;
                 });
             imgHeader.GestureRecognizers.Add(logoTapGestureRecognizer);

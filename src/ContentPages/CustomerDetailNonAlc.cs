@@ -75,8 +75,7 @@ namespace TelveLix.ContentPages
                 {
                     // Tapping the logo replaces the whole MainPage rather than popping, which
                     // discards the current modal stack.
-                    MainTabPage mainPage = new MainTabPage();
-                    Application.Current.MainPage = mainPage;
+                    Application.Current.MainPage = new MainTabPage();
                 })
             });
 
@@ -279,8 +278,7 @@ namespace TelveLix.ContentPages
             {
                 Command = new Command(() =>
                 {
-                    MainTabPage mainPage = new MainTabPage();
-                    Application.Current.MainPage = mainPage;
+                    Application.Current.MainPage = new MainTabPage();
                 })
             });
 

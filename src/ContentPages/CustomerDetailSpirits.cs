@@ -59,8 +59,7 @@ namespace TelveLix.ContentPages
 			imgHeader.GestureRecognizers.Add(new TapGestureRecognizer
 			{
 				Command = new Command(() => {
-					var master = new MainTabPage();
-					Application.Current.MainPage = master;   
+					Application.Current.MainPage = new MainTabPage();
 				})
 			});
 			var iconBackDoubleArrow = new Image
@@ -264,8 +263,7 @@ namespace TelveLix.ContentPages
 			imgHeader.GestureRecognizers.Add(new TapGestureRecognizer
 			{
 				Command = new Command(() => {
-					var master = new MainTabPage();
-					Application.Current.MainPage = master;   
+					Application.Current.MainPage = new MainTabPage();
 				})
 			});
 			var iconBackDoubleArrow = new Image

@@ -68,8 +68,7 @@ namespace TelveLix.ContentPages
 				{
 					Command = new Command(() =>
 					{
-						var nextPage = new MainTabPage();
-						Application.Current.MainPage = nextPage;
+						Application.Current.MainPage = new MainTabPage();
 					})
 				});
 
@@ -110,7 +109,7 @@ namespace TelveLix.ContentPages
 				tbCustomer.TextColor = Color.FromHex("#000000");
 
 				Button btnSubmit = new Button();
-				btnSubmit.Text = String.Format("Search");
+				btnSubmit.Text = "Search";
 				btnSubmit.TextColor = Color.FromRgb(204, 51, 51);
 				btnSubmit.BackgroundColor = Color.FromHex("#DCD7CA");
 				btnSubmit.Clicked += BtnSubmit_Clicked;

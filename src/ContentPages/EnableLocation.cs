@@ -56,8 +56,7 @@ namespace TelveLix.ContentPages
             // popping, so this modal and the earlier navigation stack are discarded.
             logoTapGestureRecognizer.Command = new Command(() =>
             {
-                var mainPage = new MainTabPage();
-                Application.Current.MainPage = mainPage;
+                Application.Current.MainPage = new MainTabPage();
             });
             logoImg.GestureRecognizers.Add(logoTapGestureRecognizer);
 
@@ -80,7 +79,7 @@ namespace TelveLix.ContentPages
 
             Button btnSubmit = new Button
             {
-                Text = String.Format("I have enabled my location"),
+                Text = "I have enabled my location",
                 TextColor = Color.FromRgb(204, 51, 51),
             };
             btnSubmit.BackgroundColor = Color.FromHex("#DCD7CA");

@@ -67,8 +67,7 @@ namespace TelveLix.ContentPages
             var logoTapGestureRecognizer = new TapGestureRecognizer();
             logoTapGestureRecognizer.Command = new Command(() =>
             {
-                var mainPage = new MainTabPage();
-                Application.Current.MainPage = mainPage;
+                Application.Current.MainPage = new MainTabPage();
             });
             logoImg.GestureRecognizers.Add(logoTapGestureRecognizer);
 
@@ -171,7 +170,7 @@ namespace TelveLix.ContentPages
 
             Button btnLogout = new Button
             {
-                Text = String.Format("Logout"),
+                Text = "Logout",
                 TextColor = Color.FromRgb(204, 51, 51),
                 BackgroundColor = Color.FromHex("#DCD7CA"),
                 Margin = new Thickness(0, 0, 5, 0),

@@ -20,13 +20,13 @@ namespace TelveLix.ContentPages
             var whatsNear = new WhatsNear()
             {
                 Title = "What's Near Me",
-                Icon = (FileImageSource)"home-nearby",
+                Icon = "home-nearby",
             };
 
             var customerSearch = new CustomerSearch()
             {
                 Title = "Customer Search",
-                Icon = (FileImageSource)"home-search"
+                Icon = "home-search"
             };
 
             this.Children.Add(whatsNear);

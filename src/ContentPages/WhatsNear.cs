@@ -100,8 +100,7 @@ namespace TelveLix.ContentPages
                 {
                     // Tapping the logo replaces the whole root page with a new tab page instead of
                     // navigating back.
-                    MainTabPage MainPage = new MainTabPage();
-                    Application.Current.MainPage = MainPage;
+                    Application.Current.MainPage = new MainTabPage();
                 })
             });
 
@@ -186,7 +185,7 @@ namespace TelveLix.ContentPages
             this.pckFilter.BackgroundColor = Color.FromHex("#F5F5F5");
             this.pckFilter.TextColor = Color.FromRgb(204, 51, 51);
 
-            var btnApplyFilter = new Button { Text = string.Format("Apply Filters"), TextColor = Color.FromRgb(204, 51, 51), BackgroundColor = Color.FromHex("#DCD7CA"), HorizontalOptions = LayoutOptions.Center };
+            var btnApplyFilter = new Button { Text = "Apply Filters", TextColor = Color.FromRgb(204, 51, 51), BackgroundColor = Color.FromHex("#DCD7CA"), HorizontalOptions = LayoutOptions.Center };
             btnApplyFilter.Clicked += BtnApplyFilter_Clicked;
 
             this.lblUseCurrent.Text = "Use Current Location";

@@ -16,8 +16,7 @@ namespace TelveLix.Services
 
 		public static void Track_App_Event(String GAEventCategory, String EventToTrack)
         {
-            // The parameter is already a string, so ToString leaves it unchanged.
-            DependencyService.Get<IGAService>().Track_App_Event(GAEventCategory.ToString(), EventToTrack);
+            DependencyService.Get<IGAService>().Track_App_Event(GAEventCategory, EventToTrack);
         }
 
 		public static void Track_App_Exception(String ExceptionMessageToTrack, Boolean isFatalException = false)
