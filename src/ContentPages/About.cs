@@ -24,10 +24,10 @@ namespace TelveLix.ContentPages {
                 BackgroundColor = Color.FromRgb(204, 51, 51)
             };
             switch(Device.RuntimePlatform) {
-                case "iOS":
+                case Device.iOS:
                     menuLayout.Padding = new Thickness(0, 10, 0, 0);
                     break;
-                case "Android":
+                case Device.Android:
                     menuLayout.Padding = new Thickness(5);
                     break;
                 default:
@@ -38,10 +38,10 @@ namespace TelveLix.ContentPages {
                 HorizontalOptions = LayoutOptions.CenterAndExpand
             };
             switch(Device.RuntimePlatform) {
-                case "iOS":
+                case Device.iOS:
                     imgELBERELLogo.Source = "elberelLogo-hori.png";
                     break;
-                case "Android":
+                case Device.Android:
                     imgELBERELLogo.Source = "wotlogohori.png";
                     break;
                 default:
@@ -150,10 +150,10 @@ namespace TelveLix.ContentPages {
                     if(await DisplayAlert("Update Check", "There is an update to the app. Would you like to download it?", "Yes", "No")) {
                         // Platforms other than iOS and Android fall back to the iOS install link.
                         switch(Device.RuntimePlatform) {
-                            case "iOS":
+                            case Device.iOS:
                                 Device.OpenUri(new Uri(version.iOSInstallURL));
                                 break;
-                            case "Android":
+                            case Device.Android:
                                 Device.OpenUri(new Uri(version.AndroidInstallURL));
                                 break;
                             default:

@@ -86,10 +86,10 @@ namespace TelveLix.Design {
             // Android gets a smaller distance font; every other platform, including unrecognised
             // ones, uses 14.
             switch (Device.RuntimePlatform) {
-                case "iOS":
+                case Device.iOS:
                     CustDistance.FontSize = 14;
                     break;
-                case "Android":
+                case Device.Android:
                     CustDistance.FontSize = 12;
                     break;
                 default:
