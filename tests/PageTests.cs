@@ -123,11 +123,7 @@ namespace TelveLix.Tests
             await Until(() => Names(second).FirstOrDefault() == "Loop Rooftop");
             Assert.Equal("Cicero Corner Pub", Names(first).First());
 
-            List(second).SelectedItem = Items<BarDistance>(List(second))[0];
-            await Pushed<CustomerInfo>();
-            List(second).SelectedItem = null;
-            await Task.Delay(200);
-            Assert.Single(StartedApp.MainPage.Navigation.ModalStack.OfType<CustomerInfo>());
+            await ARowOpensOneCustomerAndAClearedSelectionNone(List(second), Items<BarDistance>(List(second))[0]);
         }
 
         [Fact]
@@ -236,11 +232,7 @@ namespace TelveLix.Tests
             Field<Entry>(second, "tbCustomer").Text = "cicero";
             Button(second, "Search").SendClicked();
             await Until(() => Items<SearchTermResponse>(List(second)).Count == 1);
-            List(second).SelectedItem = Items<SearchTermResponse>(List(second))[0];
-            await Pushed<CustomerInfo>();
-            List(second).SelectedItem = null;
-            await Task.Delay(200);
-            Assert.Single(StartedApp.MainPage.Navigation.ModalStack.OfType<CustomerInfo>());
+            await ARowOpensOneCustomerAndAClearedSelectionNone(List(second), Items<SearchTermResponse>(List(second))[0]);
         }
 
         [Fact]

@@ -112,6 +112,18 @@ namespace TelveLix.Tests
             return (T)Top;
         }
 
+        /// <summary>
+        /// Selecting the row opens its customer; clearing the selection afterwards opens no other.
+        /// </summary>
+        public static async Task ARowOpensOneCustomerAndAClearedSelectionNone(ListView list, object row)
+        {
+            list.SelectedItem = row;
+            await Pushed<CustomerInfo>();
+            list.SelectedItem = null;
+            await Task.Delay(200);
+            Assert.Single(StartedApp.MainPage.Navigation.ModalStack.OfType<CustomerInfo>());
+        }
+
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).GetValue(owner);
